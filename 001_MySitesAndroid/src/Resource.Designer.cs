@@ -75,6 +75,60 @@ namespace MySites.Android {
 			// aapt resource value: 0x7f040011
 			public const int toright = 2130968593;
 			
+			// aapt resource value: 0x7f040012
+			public const int HorizontalSwipeLeftToRight = 2130968594;
+			
+			// aapt resource value: 0x7f040013
+			public const int HorizontalSwipeRightToLeft = 2130968595;
+			
+			// aapt resource value: 0x7f040014
+			public const int SlideInLeft = 2130968596;
+			
+			// aapt resource value: 0x7f040015
+			public const int SlideOutRight = 2130968597;
+			
+			// aapt resource value: 0x7f040016
+			public const int activity_in_back = 2130968598;
+			
+			// aapt resource value: 0x7f040017
+			public const int activity_in_forward = 2130968599;
+			
+			// aapt resource value: 0x7f040018
+			public const int activity_out_back = 2130968600;
+			
+			// aapt resource value: 0x7f040019
+			public const int anim_backward_close = 2130968601;
+			
+			// aapt resource value: 0x7f04001a
+			public const int anim_static = 2130968602;
+			
+			// aapt resource value: 0x7f04001b
+			public const int delete_rss_item = 2130968603;
+			
+			// aapt resource value: 0x7f04001c
+			public const int dynamic_list_item_delete = 2130968604;
+			
+			// aapt resource value: 0x7f04001d
+			public const int fade_out = 2130968605;
+			
+			// aapt resource value: 0x7f04001e
+			public const int no_animation = 2130968606;
+			
+			// aapt resource value: 0x7f04001f
+			public const int slide_in_from_left = 2130968607;
+			
+			// aapt resource value: 0x7f040020
+			public const int slide_in_from_right = 2130968608;
+			
+			// aapt resource value: 0x7f040021
+			public const int slide_out_to_left = 2130968609;
+			
+			// aapt resource value: 0x7f040022
+			public const int slide_out_to_right = 2130968610;
+			
+			// aapt resource value: 0x7f040023
+			public const int up_and_gone = 2130968611;
+			
 			static Animation() {
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
 			}
@@ -699,6 +753,54 @@ namespace MySites.Android {
 			
 			// aapt resource value: 0x7f070025
 			public const int wallet_secondary_text_holo_dark = 2131165221;
+			
+			// aapt resource value: 0x7f070026
+			public const int CandyPink = 2131165222;
+			
+			// aapt resource value: 0x7f070027
+			public const int MaterialBlueBright = 2131165223;
+			
+			// aapt resource value: 0x7f070028
+			public const int MaterialBlueDark = 2131165224;
+			
+			// aapt resource value: 0x7f070029
+			public const int PaleVioletRed = 2131165225;
+			
+			// aapt resource value: 0x7f07002a
+			public const int Primary = 2131165226;
+			
+			// aapt resource value: 0x7f07002b
+			public const int ScreenBackgroundGray = 2131165227;
+			
+			// aapt resource value: 0x7f07002c
+			public const int colorAccent = 2131165228;
+			
+			// aapt resource value: 0x7f07002d
+			public const int colorPrimaryDark = 2131165229;
+			
+			// aapt resource value: 0x7f07002e
+			public const int darkgrey = 2131165230;
+			
+			// aapt resource value: 0x7f07002f
+			public const int green_text = 2131165231;
+			
+			// aapt resource value: 0x7f070030
+			public const int primary = 2131165232;
+			
+			// aapt resource value: 0x7f070031
+			public const int primaryDark = 2131165233;
+			
+			// aapt resource value: 0x7f070032
+			public const int pull_to_refresh_first_color = 2131165234;
+			
+			// aapt resource value: 0x7f070033
+			public const int pull_to_refresh_second_color = 2131165235;
+			
+			// aapt resource value: 0x7f070034
+			public const int refresh_progress_1 = 2131165236;
+			
+			// aapt resource value: 0x7f070035
+			public const int refresh_progress_2 = 2131165237;
 			
 			static Color() {
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
@@ -1458,6 +1560,54 @@ namespace MySites.Android {
 			// aapt resource value: 0x7f0200de
 			public const int update = 2130837726;
 			
+			// aapt resource value: 0x7f0200df
+			public const int catalog_page_btn = 2130837727;
+			
+			// aapt resource value: 0x7f0200e0
+			public const int catalog_page_btn_selected = 2130837728;
+			
+			// aapt resource value: 0x7f0200e1
+			public const int favorites_page_btn = 2130837729;
+			
+			// aapt resource value: 0x7f0200e2
+			public const int favorites_page_btn_selected = 2130837730;
+			
+			// aapt resource value: 0x7f0200e3
+			public const int ic_done_18dp = 2130837731;
+			
+			// aapt resource value: 0x7f0200e4
+			public const int ic_mystar = 2130837732;
+			
+			// aapt resource value: 0x7f0200e5
+			public const int ic_small_checked_db = 2130837733;
+			
+			// aapt resource value: 0x7f0200e6
+			public const int ic_small_favorited = 2130837734;
+			
+			// aapt resource value: 0x7f0200e7
+			public const int ic_small_notfavorited = 2130837735;
+			
+			// aapt resource value: 0x7f0200e8
+			public const int ic_small_unchecked = 2130837736;
+			
+			// aapt resource value: 0x7f0200e9
+			public const int module_custom = 2130837737;
+			
+			// aapt resource value: 0x7f0200ea
+			public const int navigate_plus = 2130837738;
+			
+			// aapt resource value: 0x7f0200eb
+			public const int site_icon_default = 2130837739;
+			
+			// aapt resource value: 0x7f0200ec
+			public const int sites_list_page_btn = 2130837740;
+			
+			// aapt resource value: 0x7f0200ed
+			public const int sites_list_page_btn_selected = 2130837741;
+			
+			// aapt resource value: 0x7f0200ee
+			public const int twotone_ic_home_white_24 = 2130837742;
+			
 			static Drawable() {
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
 			}
@@ -2014,6 +2164,357 @@ namespace MySites.Android {
 			// aapt resource value: 0x7f0a0025
 			public const int wrap_content = 2131361829;
 			
+			// aapt resource value: 0x7f0a00b6
+			public const int EmptyList = 2131361974;
+			
+			// aapt resource value: 0x7f0a00b7
+			public const int EmptyView = 2131361975;
+			
+			// aapt resource value: 0x7f0a00b8
+			public const int FullDesc = 2131361976;
+			
+			// aapt resource value: 0x7f0a00b9
+			public const int MarkAllAsRead = 2131361977;
+			
+			// aapt resource value: 0x7f0a00ba
+			public const int MarkAllAsReadItem = 2131361978;
+			
+			// aapt resource value: 0x7f0a00bb
+			public const int MenuItemForumSettings = 2131361979;
+			
+			// aapt resource value: 0x7f0a00bc
+			public const int MenuItemMarkAllAsRead = 2131361980;
+			
+			// aapt resource value: 0x7f0a00bd
+			public const int MenuItemReload = 2131361981;
+			
+			// aapt resource value: 0x7f0a00be
+			public const int MsgDate = 2131361982;
+			
+			// aapt resource value: 0x7f0a00bf
+			public const int NewsTitleTextView = 2131361983;
+			
+			// aapt resource value: 0x7f0a00c0
+			public const int PmTitleTextView = 2131361984;
+			
+			// aapt resource value: 0x7f0a00c1
+			public const int PubDateTime = 2131361985;
+			
+			// aapt resource value: 0x7f0a00c2
+			public const int RefreshMessagesList = 2131361986;
+			
+			// aapt resource value: 0x7f0a00c3
+			public const int RemoveItem = 2131361987;
+			
+			// aapt resource value: 0x7f0a00c4
+			public const int ReplyEdit = 2131361988;
+			
+			// aapt resource value: 0x7f0a00c5
+			public const int ShareListItem = 2131361989;
+			
+			// aapt resource value: 0x7f0a00c6
+			public const int Title = 2131361990;
+			
+			// aapt resource value: 0x7f0a00c7
+			public const int UserName = 2131361991;
+			
+			// aapt resource value: 0x7f0a00c8
+			public const int action_add_feed_to_db = 2131361992;
+			
+			// aapt resource value: 0x7f0a00c9
+			public const int action_mark_all_as_read = 2131361993;
+			
+			// aapt resource value: 0x7f0a00ca
+			public const int action_settings_app = 2131361994;
+			
+			// aapt resource value: 0x7f0a00cb
+			public const int action_settings_site = 2131361995;
+			
+			// aapt resource value: 0x7f0a00cc
+			public const int action_update_rss = 2131361996;
+			
+			// aapt resource value: 0x7f0a00cd
+			public const int addToFavorites = 2131361997;
+			
+			// aapt resource value: 0x7f0a00ce
+			public const int add_new_rss = 2131361998;
+			
+			// aapt resource value: 0x7f0a00cf
+			public const int appsettings = 2131361999;
+			
+			// aapt resource value: 0x7f0a00d0
+			public const int catalogSiteDescription = 2131362000;
+			
+			// aapt resource value: 0x7f0a00d1
+			public const int catalogSiteFavicon = 2131362001;
+			
+			// aapt resource value: 0x7f0a00d2
+			public const int catalogSiteStatus = 2131362002;
+			
+			// aapt resource value: 0x7f0a00d3
+			public const int catalogSiteTitle = 2131362003;
+			
+			// aapt resource value: 0x7f0a00d4
+			public const int catalog_btn = 2131362004;
+			
+			// aapt resource value: 0x7f0a00d5
+			public const int catalogsIcon = 2131362005;
+			
+			// aapt resource value: 0x7f0a00d6
+			public const int catalogsName = 2131362006;
+			
+			// aapt resource value: 0x7f0a00d7
+			public const int checkBoxListItemAdditionalInfoTextView = 2131362007;
+			
+			// aapt resource value: 0x7f0a00d8
+			public const int checkBoxListItemText = 2131362008;
+			
+			// aapt resource value: 0x7f0a00d9
+			public const int dateTextView = 2131362009;
+			
+			// aapt resource value: 0x7f0a00da
+			public const int deleteMessageMenuItem = 2131362010;
+			
+			// aapt resource value: 0x7f0a00db
+			public const int deleteSiteButton = 2131362011;
+			
+			// aapt resource value: 0x7f0a00dc
+			public const int delete_rss = 2131362012;
+			
+			// aapt resource value: 0x7f0a00dd
+			public const int description = 2131362013;
+			
+			// aapt resource value: 0x7f0a00de
+			public const int dialogIdTextView = 2131362014;
+			
+			// aapt resource value: 0x7f0a00df
+			public const int edit_rss_source = 2131362015;
+			
+			// aapt resource value: 0x7f0a00e0
+			public const int emptyList = 2131362016;
+			
+			// aapt resource value: 0x7f0a00e1
+			public const int emptyListText = 2131362017;
+			
+			// aapt resource value: 0x7f0a00e2
+			public const int faviconImageView = 2131362018;
+			
+			// aapt resource value: 0x7f0a00e3
+			public const int favorites_btn = 2131362019;
+			
+			// aapt resource value: 0x7f0a00e4
+			public const int feedItemPubDate = 2131362020;
+			
+			// aapt resource value: 0x7f0a00e5
+			public const int feedItemTitle = 2131362021;
+			
+			// aapt resource value: 0x7f0a00e6
+			public const int feedsRefreshLayout = 2131362022;
+			
+			// aapt resource value: 0x7f0a00e7
+			public const int forum_posts_item_author = 2131362023;
+			
+			// aapt resource value: 0x7f0a00e8
+			public const int forum_posts_item_date = 2131362024;
+			
+			// aapt resource value: 0x7f0a00e9
+			public const int forum_posts_item_text = 2131362025;
+			
+			// aapt resource value: 0x7f0a00ea
+			public const int forum_posts_list = 2131362026;
+			
+			// aapt resource value: 0x7f0a00eb
+			public const int forum_setting_list = 2131362027;
+			
+			// aapt resource value: 0x7f0a00ec
+			public const int forum_settings_category_sub_item_cb = 2131362028;
+			
+			// aapt resource value: 0x7f0a00ed
+			public const int forum_settings_category_subitems = 2131362029;
+			
+			// aapt resource value: 0x7f0a00ee
+			public const int forum_settings_category_title = 2131362030;
+			
+			// aapt resource value: 0x7f0a00ef
+			public const int forum_settings_done = 2131362031;
+			
+			// aapt resource value: 0x7f0a00f0
+			public const int fragment_content = 2131362032;
+			
+			// aapt resource value: 0x7f0a00f1
+			public const int header = 2131362033;
+			
+			// aapt resource value: 0x7f0a00f2
+			public const int headerSeparator = 2131362034;
+			
+			// aapt resource value: 0x7f0a00f3
+			public const int in_favorites_icon = 2131362035;
+			
+			// aapt resource value: 0x7f0a00f4
+			public const int item_favorite_state = 2131362036;
+			
+			// aapt resource value: 0x7f0a00f5
+			public const int item_read_state = 2131362037;
+			
+			// aapt resource value: 0x7f0a00f6
+			public const int languageTextview = 2131362038;
+			
+			// aapt resource value: 0x7f0a00f7
+			public const int main_root = 2131362039;
+			
+			// aapt resource value: 0x7f0a00f8
+			public const int manage_sites = 2131362040;
+			
+			// aapt resource value: 0x7f0a00f9
+			public const int menu_sites_list_action_save = 2131362041;
+			
+			// aapt resource value: 0x7f0a00fa
+			public const int migrationNotification = 2131362042;
+			
+			// aapt resource value: 0x7f0a00fb
+			public const int newEntriesCount = 2131362043;
+			
+			// aapt resource value: 0x7f0a00fc
+			public const int newItemsCount = 2131362044;
+			
+			// aapt resource value: 0x7f0a00fd
+			public const int newPrivateMessageView_messageEdit = 2131362045;
+			
+			// aapt resource value: 0x7f0a00fe
+			public const int newPrivateMessageView_recepientEdit = 2131362046;
+			
+			// aapt resource value: 0x7f0a00ff
+			public const int newPrivateMessageView_sendButton = 2131362047;
+			
+			// aapt resource value: 0x7f0a0100
+			public const int newPrivateMessageView_subjectEdit = 2131362048;
+			
+			// aapt resource value: 0x7f0a0101
+			public const int news_item_root = 2131362049;
+			
+			// aapt resource value: 0x7f0a0102
+			public const int next_item_btn = 2131362050;
+			
+			// aapt resource value: 0x7f0a0103
+			public const int openInBrowser = 2131362051;
+			
+			// aapt resource value: 0x7f0a0104
+			public const int open_site_in_browser = 2131362052;
+			
+			// aapt resource value: 0x7f0a0105
+			public const int pagination_next_btn = 2131362053;
+			
+			// aapt resource value: 0x7f0a0106
+			public const int pagination_prev_btn = 2131362054;
+			
+			// aapt resource value: 0x7f0a0107
+			public const int pagination_text = 2131362055;
+			
+			// aapt resource value: 0x7f0a0108
+			public const int prev_item_btn = 2131362056;
+			
+			// aapt resource value: 0x7f0a0109
+			public const int pubDate = 2131362057;
+			
+			// aapt resource value: 0x7f0a010a
+			public const int pubDateTime = 2131362058;
+			
+			// aapt resource value: 0x7f0a010b
+			public const int pullToRefresh = 2131362059;
+			
+			// aapt resource value: 0x7f0a010c
+			public const int removeFromFavorites = 2131362060;
+			
+			// aapt resource value: 0x7f0a010d
+			public const int rootElement = 2131362061;
+			
+			// aapt resource value: 0x7f0a010e
+			public const int rssItemDescription = 2131362062;
+			
+			// aapt resource value: 0x7f0a010f
+			public const int rssItemIsInFavorites = 2131362063;
+			
+			// aapt resource value: 0x7f0a0110
+			public const int rssItemPubDateTime = 2131362064;
+			
+			// aapt resource value: 0x7f0a0111
+			public const int rssItemTitle = 2131362065;
+			
+			// aapt resource value: 0x7f0a0112
+			public const int savePageStateToDbMenuItem = 2131362066;
+			
+			// aapt resource value: 0x7f0a0113
+			public const int settingsDownloadPrivateMessages = 2131362067;
+			
+			// aapt resource value: 0x7f0a0114
+			public const int settingsFeedListScroller = 2131362068;
+			
+			// aapt resource value: 0x7f0a0115
+			public const int settingsNotifyOnNewEntries = 2131362069;
+			
+			// aapt resource value: 0x7f0a0116
+			public const int settingsSiteDisplayName = 2131362070;
+			
+			// aapt resource value: 0x7f0a0117
+			public const int shareEntry = 2131362071;
+			
+			// aapt resource value: 0x7f0a0118
+			public const int single_item_browser = 2131362072;
+			
+			// aapt resource value: 0x7f0a0119
+			public const int single_item_share = 2131362073;
+			
+			// aapt resource value: 0x7f0a011a
+			public const int siteDisplayName = 2131362074;
+			
+			// aapt resource value: 0x7f0a011b
+			public const int siteFavicon = 2131362075;
+			
+			// aapt resource value: 0x7f0a011c
+			public const int siteSettingsButton = 2131362076;
+			
+			// aapt resource value: 0x7f0a011d
+			public const int site_favicon = 2131362077;
+			
+			// aapt resource value: 0x7f0a011e
+			public const int sites_list_btn = 2131362078;
+			
+			// aapt resource value: 0x7f0a011f
+			public const int subject = 2131362079;
+			
+			// aapt resource value: 0x7f0a0120
+			public const int swipeLayout = 2131362080;
+			
+			// aapt resource value: 0x7f0a0121
+			public const int swipeRefreshLayout = 2131362081;
+			
+			// aapt resource value: 0x7f0a0122
+			public const int swipeRelativeLayout = 2131362082;
+			
+			// aapt resource value: 0x7f0a0123
+			public const int swipe_container = 2131362083;
+			
+			// aapt resource value: 0x7f0a0124
+			public const int swipe_refresh_layout = 2131362084;
+			
+			// aapt resource value: 0x7f0a0125
+			public const int ucozForumFeedSettingsButton = 2131362085;
+			
+			// aapt resource value: 0x7f0a0126
+			public const int update_rss = 2131362086;
+			
+			// aapt resource value: 0x7f0a0127
+			public const int updating = 2131362087;
+			
+			// aapt resource value: 0x7f0a0128
+			public const int user = 2131362088;
+			
+			// aapt resource value: 0x7f0a0129
+			public const int userNameTextView = 2131362089;
+			
+			// aapt resource value: 0x7f0a012a
+			public const int webViewContainer = 2131362090;
+			
 			static Id() {
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
 			}
@@ -2217,6 +2718,117 @@ namespace MySites.Android {
 			// aapt resource value: 0x7f03003a
 			public const int support_simple_spinner_dropdown_item = 2130903098;
 			
+			// aapt resource value: 0x7f03003b
+			public const int CatalogItemView = 2130903099;
+			
+			// aapt resource value: 0x7f03003c
+			public const int ForumTopicsList = 2130903100;
+			
+			// aapt resource value: 0x7f03003d
+			public const int ForumTopicsListItem = 2130903101;
+			
+			// aapt resource value: 0x7f03003e
+			public const int ListProgressIndicator = 2130903102;
+			
+			// aapt resource value: 0x7f03003f
+			public const int ListViewWithSwipeRefresh = 2130903103;
+			
+			// aapt resource value: 0x7f030040
+			public const int ListWithLoading = 2130903104;
+			
+			// aapt resource value: 0x7f030041
+			public const int MainPage = 2130903105;
+			
+			// aapt resource value: 0x7f030042
+			public const int MessagesListFragment = 2130903106;
+			
+			// aapt resource value: 0x7f030043
+			public const int NewPrivateMessageView = 2130903107;
+			
+			// aapt resource value: 0x7f030044
+			public const int ReceivedMessagePage = 2130903108;
+			
+			// aapt resource value: 0x7f030045
+			public const int ReceivedSentMessagesPager = 2130903109;
+			
+			// aapt resource value: 0x7f030046
+			public const int RssList = 2130903110;
+			
+			// aapt resource value: 0x7f030047
+			public const int RssListItem = 2130903111;
+			
+			// aapt resource value: 0x7f030048
+			public const int SentMessageListLayoutItem = 2130903112;
+			
+			// aapt resource value: 0x7f030049
+			public const int SentMessagePage = 2130903113;
+			
+			// aapt resource value: 0x7f03004a
+			public const int checkbox_list_item_with_title = 2130903114;
+			
+			// aapt resource value: 0x7f03004b
+			public const int feed_group_row = 2130903115;
+			
+			// aapt resource value: 0x7f03004c
+			public const int feeditem = 2130903116;
+			
+			// aapt resource value: 0x7f03004d
+			public const int forum_posts_list = 2130903117;
+			
+			// aapt resource value: 0x7f03004e
+			public const int forum_posts_list_item = 2130903118;
+			
+			// aapt resource value: 0x7f03004f
+			public const int forum_setting_list = 2130903119;
+			
+			// aapt resource value: 0x7f030050
+			public const int forum_settings_category_item = 2130903120;
+			
+			// aapt resource value: 0x7f030051
+			public const int forum_settings_category_sub_item = 2130903121;
+			
+			// aapt resource value: 0x7f030052
+			public const int fragment_sites_list = 2130903122;
+			
+			// aapt resource value: 0x7f030053
+			public const int list = 2130903123;
+			
+			// aapt resource value: 0x7f030054
+			public const int listitem_catalog_site = 2130903124;
+			
+			// aapt resource value: 0x7f030055
+			public const int listview_sites_item = 2130903125;
+			
+			// aapt resource value: 0x7f030056
+			public const int listview_sites_item_native = 2130903126;
+			
+			// aapt resource value: 0x7f030057
+			public const int main_list_with_swiper = 2130903127;
+			
+			// aapt resource value: 0x7f030058
+			public const int messageListItem = 2130903128;
+			
+			// aapt resource value: 0x7f030059
+			public const int news_item = 2130903129;
+			
+			// aapt resource value: 0x7f03005a
+			public const int privatemessage_item = 2130903130;
+			
+			// aapt resource value: 0x7f03005b
+			public const int single_item_view = 2130903131;
+			
+			// aapt resource value: 0x7f03005c
+			public const int site_edit_list_row = 2130903132;
+			
+			// aapt resource value: 0x7f03005d
+			public const int site_list_menu = 2130903133;
+			
+			// aapt resource value: 0x7f03005e
+			public const int site_settings = 2130903134;
+			
+			// aapt resource value: 0x7f03005f
+			public const int splash = 2130903135;
+			
 			static Layout() {
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
 			}
@@ -2268,6 +2880,48 @@ namespace MySites.Android {
 			
 			// aapt resource value: 0x7f0e000d
 			public const int SitesListMenu = 2131623949;
+			
+			// aapt resource value: 0x7f0e000e
+			public const int AllReceivedMessagesContextMenu = 2131623950;
+			
+			// aapt resource value: 0x7f0e000f
+			public const int FeedItem = 2131623951;
+			
+			// aapt resource value: 0x7f0e0010
+			public const int NewsFeedViewOptions = 2131623952;
+			
+			// aapt resource value: 0x7f0e0011
+			public const int PrivateMessagesOptions = 2131623953;
+			
+			// aapt resource value: 0x7f0e0012
+			public const int RssWebViewMenu = 2131623954;
+			
+			// aapt resource value: 0x7f0e0013
+			public const int activity_page_with_webview = 2131623955;
+			
+			// aapt resource value: 0x7f0e0014
+			public const int edit_actionbar_menu = 2131623956;
+			
+			// aapt resource value: 0x7f0e0015
+			public const int forum_posts_list_menu = 2131623957;
+			
+			// aapt resource value: 0x7f0e0016
+			public const int forum_setting_menu = 2131623958;
+			
+			// aapt resource value: 0x7f0e0017
+			public const int rss_list = 2131623959;
+			
+			// aapt resource value: 0x7f0e0018
+			public const int rss_list_web = 2131623960;
+			
+			// aapt resource value: 0x7f0e0019
+			public const int single_rss_item_menu = 2131623961;
+			
+			// aapt resource value: 0x7f0e001a
+			public const int site_in_list = 2131623962;
+			
+			// aapt resource value: 0x7f0e001b
+			public const int sites_list = 2131623963;
 			
 			static Menu() {
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
@@ -2749,6 +3403,183 @@ namespace MySites.Android {
 			
 			// aapt resource value: 0x7f0b002c
 			public const int wallet_buy_button_place_holder = 2131427372;
+			
+			// aapt resource value: 0x7f0b009d
+			public const int ActivityTitle_GroupedNewsView = 2131427485;
+			
+			// aapt resource value: 0x7f0b009e
+			public const int CatalogListTabTitle = 2131427486;
+			
+			// aapt resource value: 0x7f0b009f
+			public const int DiscardReplyQuestion = 2131427487;
+			
+			// aapt resource value: 0x7f0b00a0
+			public const int EntryAddedToFavorites = 2131427488;
+			
+			// aapt resource value: 0x7f0b00a1
+			public const int EntryAddedToFavoritesMsg = 2131427489;
+			
+			// aapt resource value: 0x7f0b00a2
+			public const int EntryMarkedAsRead = 2131427490;
+			
+			// aapt resource value: 0x7f0b00a3
+			public const int EntryMarkedAsUnread = 2131427491;
+			
+			// aapt resource value: 0x7f0b00a4
+			public const int EntryRemovedFromFavorites = 2131427492;
+			
+			// aapt resource value: 0x7f0b00a5
+			public const int EntryRemovedFromFavoritesMsg = 2131427493;
+			
+			// aapt resource value: 0x7f0b00a6
+			public const int FavoriteSitesListTabTitle = 2131427494;
+			
+			// aapt resource value: 0x7f0b00a7
+			public const int FavoritesList_EmptyList = 2131427495;
+			
+			// aapt resource value: 0x7f0b00a8
+			public const int ForumBarAdapter_ListDataIsNull = 2131427496;
+			
+			// aapt resource value: 0x7f0b00a9
+			public const int ForumTopicPostsList_CurrentPage = 2131427497;
+			
+			// aapt resource value: 0x7f0b00aa
+			public const int ForumTopicPostsList_ErrorConnectingToForum = 2131427498;
+			
+			// aapt resource value: 0x7f0b00ab
+			public const int List_HasNoItems = 2131427499;
+			
+			// aapt resource value: 0x7f0b00ac
+			public const int ModuleInfo = 2131427500;
+			
+			// aapt resource value: 0x7f0b00ad
+			public const int PrivateMessageDetails_DeleteMsgQuestion = 2131427501;
+			
+			// aapt resource value: 0x7f0b00ae
+			public const int PrivateMessageDetails_ErrorDeletingMsg = 2131427502;
+			
+			// aapt resource value: 0x7f0b00af
+			public const int PrivateMessageDetails_ErrorDeletingMsgTryAgain = 2131427503;
+			
+			// aapt resource value: 0x7f0b00b0
+			public const int PrivateMessageDetails_ErrorSendingMessage = 2131427504;
+			
+			// aapt resource value: 0x7f0b00b1
+			public const int PrivateMessageDetails_ErrorSendingMessageTryAgain = 2131427505;
+			
+			// aapt resource value: 0x7f0b00b2
+			public const int PrivateMessageDetails_MarkAsRead = 2131427506;
+			
+			// aapt resource value: 0x7f0b00b3
+			public const int PrivateMessageDetails_MarkAsUnread = 2131427507;
+			
+			// aapt resource value: 0x7f0b00b4
+			public const int PrivateMessageDetails_SendingMessage = 2131427508;
+			
+			// aapt resource value: 0x7f0b00b5
+			public const int PrivateMessagesTitle = 2131427509;
+			
+			// aapt resource value: 0x7f0b00b6
+			public const int ReceivedMessageTitle = 2131427510;
+			
+			// aapt resource value: 0x7f0b00b7
+			public const int ReceivedMessagesTabTitle = 2131427511;
+			
+			// aapt resource value: 0x7f0b00b8
+			public const int SentMessageTitle = 2131427512;
+			
+			// aapt resource value: 0x7f0b00b9
+			public const int SentMessagesTabTitle = 2131427513;
+			
+			// aapt resource value: 0x7f0b00ba
+			public const int ShareEntryTitle = 2131427514;
+			
+			// aapt resource value: 0x7f0b00bb
+			public const int SitesListTabTitle = 2131427515;
+			
+			// aapt resource value: 0x7f0b00bc
+			public const int ap_Text_Tap_To_View = 2131427516;
+			
+			// aapt resource value: 0x7f0b00bd
+			public const int apiAuthView_toast_authError = 2131427517;
+			
+			// aapt resource value: 0x7f0b00be
+			public const int apiAuthView_toast_pageLoadError = 2131427518;
+			
+			// aapt resource value: 0x7f0b00bf
+			public const int cancel = 2131427519;
+			
+			// aapt resource value: 0x7f0b00c0
+			public const int choose_catalog_language = 2131427520;
+			
+			// aapt resource value: 0x7f0b00c1
+			public const int composeMessageView_Title = 2131427521;
+			
+			// aapt resource value: 0x7f0b00c2
+			public const int composeMessageView_confirmCloseView = 2131427522;
+			
+			// aapt resource value: 0x7f0b00c3
+			public const int confirmationStartMarketToDownloadNewVersion = 2131427523;
+			
+			// aapt resource value: 0x7f0b00c4
+			public const int connecting_to_site = 2131427524;
+			
+			// aapt resource value: 0x7f0b00c5
+			public const int empty_rss_list = 2131427525;
+			
+			// aapt resource value: 0x7f0b00c6
+			public const int emptylist_catalog = 2131427526;
+			
+			// aapt resource value: 0x7f0b00c7
+			public const int feeds_not_found = 2131427527;
+			
+			// aapt resource value: 0x7f0b00c8
+			public const int field_delete_question = 2131427528;
+			
+			// aapt resource value: 0x7f0b00c9
+			public const int from = 2131427529;
+			
+			// aapt resource value: 0x7f0b00ca
+			public const int fromUser_part = 2131427530;
+			
+			// aapt resource value: 0x7f0b00cb
+			public const int getting_rss_feeds = 2131427531;
+			
+			// aapt resource value: 0x7f0b00cc
+			public const int hint_catalog = 2131427532;
+			
+			// aapt resource value: 0x7f0b00cd
+			public const int http_request_fail = 2131427533;
+			
+			// aapt resource value: 0x7f0b00ce
+			public const int http_request_timeout = 2131427534;
+			
+			// aapt resource value: 0x7f0b00cf
+			public const int invalid_url = 2131427535;
+			
+			// aapt resource value: 0x7f0b00d0
+			public const int msgError = 2131427536;
+			
+			// aapt resource value: 0x7f0b00d1
+			public const int msgErrorTryAgain = 2131427537;
+			
+			// aapt resource value: 0x7f0b00d2
+			public const int msgSending = 2131427538;
+			
+			// aapt resource value: 0x7f0b00d3
+			public const int no_new_feeds_found = 2131427539;
+			
+			// aapt resource value: 0x7f0b00d4
+			public const int oldDatabaseFoundAskForMigratingDataOnNonWifiConnection = 2131427540;
+			
+			// aapt resource value: 0x7f0b00d5
+			public const int question_delete = 2131427541;
+			
+			// aapt resource value: 0x7f0b00d6
+			public const int to = 2131427542;
+			
+			// aapt resource value: 0x7f0b00d7
+			public const int toast_WebExceptionOccured = 2131427543;
 			
 			static String() {
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
@@ -3270,6 +4101,18 @@ namespace MySites.Android {
 			
 			// aapt resource value: 0x7f050003
 			public const int notifications_settings = 2131034115;
+			
+			// aapt resource value: 0x7f050004
+			public const int AppSettings = 2131034116;
+			
+			// aapt resource value: 0x7f050005
+			public const int ContentAndNotifications = 2131034117;
+			
+			// aapt resource value: 0x7f050006
+			public const int PersonalFormat = 2131034118;
+			
+			// aapt resource value: 0x7f050007
+			public const int global_tracker = 2131034119;
 			
 			static Xml() {
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
