@@ -94,7 +94,7 @@ namespace MySites.Core
                         {
 							// A message counts as read unless the server marks it New; only unread
 							// ones add to NewMessagesCount.
-							pm.IsRead = pm.MessageStatus != PmStatus.New;
+							pm.IsRead = pm.MessageStatus != MessageStatus.ReceivedNotRead;
                             if (!pm.IsRead) newPrivateMessagesCount++;
                             pm.SiteId = site.Id;
                         }
@@ -133,8 +133,8 @@ namespace MySites.Core
                                 var newMessages = messagesByRangeResponse.ResponseObject.Where(privateMessage => privateMessage.MessageId > lastMessage.MessageId);
                                 foreach (var privateMessage in newMessages)
                                 {
-                                    privateMessage.IsRead = privateMessage.MessageStatus != PmStatus.New;
-                                    if (privateMessage.MessageStatus == PmStatus.New)
+                                    privateMessage.IsRead = privateMessage.MessageStatus != MessageStatus.ReceivedNotRead;
+                                    if (privateMessage.MessageStatus == MessageStatus.ReceivedNotRead)
                                         newPrivateMessagesCount++;
                                     privateMessage.SiteId = site.Id;
                                     newMessagesToSave.Add(privateMessage);
@@ -214,7 +214,7 @@ namespace MySites.Core
             // VkPage feeds are parsed with the Vkontakte rules; all other feeds use the generic
             // parser.
             var foundFeed = RssFeed.TryParseString(rssContentResult.Content, numberOfEntriesToKeep, applicationLanguage,
-                moduleType == ModuleType.VkPage ? CmsType.Vkontakte : CmsType.NotSupported);
+                moduleType == ModuleType.VkPage ? CmsType.Vkontakte : CmsType.Unknown);
             if (foundFeed == null)
             {
                 return result;

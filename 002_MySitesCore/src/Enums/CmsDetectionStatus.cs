@@ -14,5 +14,6 @@ namespace MySites.Core.Enums
         NoFeedsAvailable,
         HttpRequestFailed,
         RequestTimeout,
+        DownloadedFeedsWithNoItems,
     }
 }
