@@ -44,7 +44,7 @@ namespace MySites.Android
                 string selectedValue = _prefManager.GetString("sync_connection", "wifi");
                 // Any stored value other than "any", including unknown ones, reads as Wifi; the
                 // setter writes only "wifi" or "any".
-                return selectedValue == "any" ? NetworkConnectionType.Any : NetworkConnectionType.Wifi; }
+                return selectedValue == "any" ? NetworkConnectionType.Any : NetworkConnectionType.WiFi; }
             set
             {
                 string selectedValue = "wifi";
@@ -62,7 +62,7 @@ namespace MySites.Android
             get {
                 string selectedValue = _prefManager.GetString("show_images", "wifi");
                 // As with sync_connection, anything but "any" means Wifi.
-                return selectedValue == "any" ? NetworkConnectionType.Any : NetworkConnectionType.Wifi;
+                return selectedValue == "any" ? NetworkConnectionType.Any : NetworkConnectionType.WiFi;
             }
             set
             {

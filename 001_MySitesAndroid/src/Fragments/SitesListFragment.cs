@@ -616,7 +616,7 @@ namespace MySites.Android.Fragments
                 // When background downloads are limited to Wi-Fi and the active network is not
                 // Wi-Fi, the check is skipped silently and LastUpdatedTime stays unchanged, so the
                 // next opening checks again.
-                if (settingsManager.DownloadFeedsInBackground == NetworkConnectionType.OnlyWifi
+                if (settingsManager.DownloadFeedsInBackground == NetworkConnectionType.WiFi
                     && !this.IsConnectedToWifi(this._mainActivity))
                 {
                     return;
@@ -667,8 +667,8 @@ namespace MySites.Android.Fragments
             // has no header rows placed before the adapter items.
             SiteModel site = this._viewModel.Items[itemClickEventArgs.Position];
             // Navigation depends on the number of active feeds. More than one opens the feed list.
-            // Exactly one opens that feed directly, except that for Simpla sites with private
-            // messages the feed list opens, and for Simpla sites with a forum feed the forum
+            // Exactly one opens that feed directly, except that for uCoz sites with private
+            // messages the feed list opens, and for uCoz sites with a forum feed the forum
             // topics open. Zero opens private messages if the site has them, otherwise the site's
             // settings.
             if (site.ActiveFeedsCount > 1)
@@ -677,7 +677,7 @@ namespace MySites.Android.Fragments
             }
             else if (site.ActiveFeedsCount == 1)
             {
-                if (site.Site.CmsType == CmsType.Simpla)
+                if (site.Site.CmsType == CmsType.Ucoz)
                 {
                     if (site.Site.HasPrivateMessages)
                     {

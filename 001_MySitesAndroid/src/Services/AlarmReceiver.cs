@@ -350,7 +350,7 @@ namespace MySites.Android.Services
                 return true;
             }
 
-            if (_appSettingsManager!.DownloadFeedsInBackground == NetworkConnectionType.WifiOnly)
+            if (_appSettingsManager!.DownloadFeedsInBackground == NetworkConnectionType.WiFi)
             {
                 // don't have permission
                 return false;
@@ -423,7 +423,7 @@ namespace MySites.Android.Services
 
             // Any status other than 200, a null result or a blank body counts as no new items, not
             // as an error.
-            if (rssContentResult is not { ResponseStatusCode: 200 } || string.IsNullOrWhiteSpace(rssContentResult.Content))
+            if (rssContentResult is not { ResponseStatusCode: System.Net.HttpStatusCode.OK } || string.IsNullOrWhiteSpace(rssContentResult.Content))
             {
                 return result;
             }
@@ -435,7 +435,7 @@ namespace MySites.Android.Services
 
             // Only Blog modules are parsed as WordPress; every other module type is parsed with an
             // unknown CMS.
-            var foundFeed = RssFeed.TryParseString(rssContentResult.Content, numberOfEntriesToKeep, _currentLanguage, moduleType == ModuleType.Blog ? CmsType.WordPress : CmsType.Unknown);
+            var foundFeed = RssFeed.TryParseString(rssContentResult.Content, numberOfEntriesToKeep, _currentLanguage, moduleType == ModuleType.Blog ? CmsType.Wordpress : CmsType.Unknown);
 
             if (foundFeed == null)
             {
@@ -624,7 +624,7 @@ namespace MySites.Android.Services
                     {
                         // A message with status Unknown is taken as unread. Any known status marks
                         // it read.
-                        privateMessage.IsRead = privateMessage.MessageStatus != MessageStatus.Unknown;
+                        privateMessage.IsRead = privateMessage.MessageStatus != MessageStatus.ReceivedNotRead;
 
                         if (!privateMessage.IsRead)
                         {
@@ -680,9 +680,9 @@ namespace MySites.Android.Services
                             // greater than it are saved. This avoids storing it twice.
                             foreach (var privateMessage in messagesByRangeResult.ResponseObject.Where(privateMessage => privateMessage.MessageId > lastMessage.MessageId))
                             {
-                                privateMessage.IsRead = privateMessage.MessageStatus != MessageStatus.Unknown;
+                                privateMessage.IsRead = privateMessage.MessageStatus != MessageStatus.ReceivedNotRead;
 
-                                if (privateMessage.MessageStatus == MessageStatus.Unknown)
+                                if (privateMessage.MessageStatus == MessageStatus.ReceivedNotRead)
                                 {
                                     newPrivateMessagesCount++;
                                 }

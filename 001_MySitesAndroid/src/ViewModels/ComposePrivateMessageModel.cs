@@ -84,7 +84,7 @@ namespace MySites.Android.ViewModels {
 				startDialog.Dismiss();
 
 				// Only HTTP 200 counts as sent; any other status shows a toast.
-				if (response.HttpStatusCode == System.Net.HttpStatusCode.OK) {
+				if (response.HttpStatusCode == 200) {
 
 					// Only the text is cleared, so recipient and subject stay for a follow-up
 					// message.

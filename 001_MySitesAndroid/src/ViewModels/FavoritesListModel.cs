@@ -9,6 +9,7 @@ using Android.Text;
 using MySites.Android.Utils;
 using MySites.Android.Utils.Html;
 using MySites.Core;
+using MySites.Core.Entities;
 
 namespace MySites.Android.ViewModels {
 	/// <summary>

@@ -87,10 +87,10 @@ namespace MySites.Android.ViewModels
 
                 IsLoading = true;
                 var apiResponse = await new PrivateMessagesRequest(_site, CancellationTokenSource.Token).MarkMessageAsReadAsync(Message);
-                if (apiResponse.HttpStatusCode == System.Net.HttpStatusCode.OK)
+                if (apiResponse.HttpStatusCode == 200)
                 {
                     Message.IsRead = true;
-                    Message.MessageStatus = MessageStatus.MessageIsReadSentToMe;
+                    Message.MessageStatus = MessageStatus.Received;
                     using (var db = new Database())
                     {
                         await db.SavePrivateMessageAsync(Message);
@@ -122,10 +122,10 @@ namespace MySites.Android.ViewModels
 
                 IsLoading = true;
                 var apiResponse = await new PrivateMessagesRequest(_site, CancellationTokenSource.Token).MarkMessageAsUnreadAsync(Message);
-                if (apiResponse.HttpStatusCode == System.Net.HttpStatusCode.OK)
+                if (apiResponse.HttpStatusCode == 200)
                 {
                     Message.IsRead = false;
-                    Message.MessageStatus = MessageStatus.MessageIsUnreadSentToMe;
+                    Message.MessageStatus = MessageStatus.ReceivedNotRead;
                     using (var db = new Database())
                     {
                         await db.SavePrivateMessageAsync(Message);
@@ -161,7 +161,7 @@ namespace MySites.Android.ViewModels
                         // The local copy is removed only when the server returns 200, so a failed
                         // delete keeps the message in the database.
                         var pmRequestResult = await new PrivateMessagesRequest(_site, CancellationTokenSource.Token).DeleteMessageAsync(Message);
-                        if (pmRequestResult.HttpStatusCode == System.Net.HttpStatusCode.OK)
+                        if (pmRequestResult.HttpStatusCode == 200)
                         {
                             using (var db = new Database())
                             {
@@ -170,7 +170,7 @@ namespace MySites.Android.ViewModels
                             string analyticsAction;
                             // The message status tells the analytics event whether a sent message
                             // or a received message was deleted.
-                            if (Message.MessageStatus == MessageStatus.MessageIsReadSentByMe || Message.MessageStatus == MessageStatus.MessageIsUnreadSentByMe)
+                            if (Message.MessageStatus == MessageStatus.Sent || Message.MessageStatus == MessageStatus.SentNotReadByRecepient)
                             {
                                 analyticsAction = "Удаление отправленного личного сообщения";
                             }
@@ -240,7 +240,7 @@ namespace MySites.Android.ViewModels
                     MessageUserName = Message.MessageUserName,
                     MessageContent = ReplyText,
                     IsRead = true,
-                    MessageStatus = MessageStatus.MessageIsReadSentByMe,
+                    MessageStatus = MessageStatus.Sent,
                     ParentId = Message.MessageId,
                     MessageTimestamp = Core.ExtensionMethods.GetTimestamp(DateTime.UtcNow),
                 };
@@ -272,7 +272,7 @@ namespace MySites.Android.ViewModels
                 // dismisses it again so that it also closes on cancellation.
                 startDialog.Dismiss();
 
-                if (apiResponse.HttpStatusCode == System.Net.HttpStatusCode.OK)
+                if (apiResponse.HttpStatusCode == 200)
                 {
                     using (var serv = new Analytics(Context))
                     {

@@ -77,7 +77,7 @@ namespace MySites.Android.ViewModels
 
         public bool IsUcozSite
         {
-            get { return Site.CmsType == CmsType.UCoz; }
+            get { return Site.CmsType == CmsType.Ucoz; }
         }
 
         /// <summary>
@@ -112,7 +112,7 @@ namespace MySites.Android.ViewModels
             foreach (var existingRssFeed in existingRssFeeds.OrderBy(x => x.FeedTitle))
             {
                 var feed = new FeedModel(_context, existingRssFeed);
-                if (feed.Feed.ModuleType != ModuleType.Unknown)
+                if (feed.Feed.ModuleType != ModuleType.Generic)
                 {
                     //Заменяем название rss-ленты на русскоязычное от модуля. Если модуль неизвестен - название остается тем, что пришло из ленты
                     var moduleName = _moduleNamesDictionary[feed.Feed.ModuleType];

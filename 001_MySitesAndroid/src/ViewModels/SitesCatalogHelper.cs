@@ -85,13 +85,13 @@ namespace MySites.Android.ViewModels
             {
                 switch (status)
                 {
-                    case CmsDetectionStatus.LookingForCms:
+                    case CmsDetectionStatus.DetectingCms:
                         break;
-                    case CmsDetectionStatus.LookingForRssFeeds:
+                    case CmsDetectionStatus.DownloadingRssFeeds:
                         break;
-                    case CmsDetectionStatus.EverythingIsOk:
+                    case CmsDetectionStatus.CmsDetected:
                         break;
-                    case CmsDetectionStatus.RssFeedsNotDetected:
+                    case CmsDetectionStatus.NoFeedsAvailable:
                         progressDialog.Dismiss();
                         activity.ShowToast(this._feedsNotFound);
                         break;
@@ -99,7 +99,7 @@ namespace MySites.Android.ViewModels
                     case CmsDetectionStatus.DownloadedFeedsWithNoItems:
                         progressDialog.Dismiss();
                         break;
-                    case CmsDetectionStatus.InvalidUri:
+                    case CmsDetectionStatus.InvalidUrl:
                         using (var analytics = new Analytics(activity))
                         {
                             analytics.SendEvent("Добавление ленты из каталога", "Некорректный URL ленты", this._feed.FeedUrlAsString, 0);
@@ -108,9 +108,9 @@ namespace MySites.Android.ViewModels
                         progressDialog.Dismiss();
                         activity.ShowToast(this._invalidUrl);
                         break;
-                    // This status shows the same message as RssFeedsNotDetected but also sends an
+                    // This status shows the same message as NoFeedsAvailable but also sends an
                     // analytics event.
-                    case CmsDetectionStatus.IncorrectConnectionToSite:
+                    case CmsDetectionStatus.CmsNotDetected:
                         using (var analytics = new Analytics(activity))
                         {
                             analytics.SendEvent("Добавление ленты из каталога", "RSS ленты не обнаружены", this._feed.FeedUrlAsString, 0);
@@ -119,7 +119,7 @@ namespace MySites.Android.ViewModels
                         progressDialog.Dismiss();
                         activity.ShowToast(this._feedsNotFound);
                         break;
-                    case CmsDetectionStatus.SiteNotAvailable:
+                    case CmsDetectionStatus.HttpRequestFailed:
                         using (var analytics = new Analytics(activity))
                         {
                             analytics.SendEvent("Добавление ленты из каталога", "Ошибка подключения к сайту", this._feed.FeedUrlAsString, 0);
@@ -128,7 +128,7 @@ namespace MySites.Android.ViewModels
                         progressDialog.Dismiss();
                         activity.ShowToast(this._httpRequestFail);
                         break;
-                    case CmsDetectionStatus.SiteNotResponding:
+                    case CmsDetectionStatus.RequestTimeout:
                         using (var analytics = new Analytics(activity))
                         {
                             analytics.SendEvent("Добавление ленты из каталога", "Сайт не отвечает", this._feed.FeedUrlAsString, 0);

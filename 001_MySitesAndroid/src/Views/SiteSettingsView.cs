@@ -167,7 +167,7 @@ namespace MySites.Android.Views
                 additionalInfoTextView.Text = feedModel.ModuleTitle;
                 additionalInfoTextView.Visibility = ViewStates.Visible;
             }
-            if (feedModel.Feed.ModuleType == ModuleType.UCozForum)
+            if (feedModel.Feed.ModuleType == ModuleType.Forum)
             {
                 var settingsButton = row.FindViewById<ImageView>(Resource.Id.ucozForumFeedSettingsButton);
                 settingsButton.Visibility = ViewStates.Visible;
