@@ -21,16 +21,19 @@ namespace MySites.Core.Rss
         /// </summary>
         public static RssFeed Parse(string json, string applicationLanguage)
         {
-            JObject root;
             try
             {
-                root = JObject.Parse(json);
+                return ParsePosts(JObject.Parse(json), applicationLanguage);
             }
-            catch (JsonException)
+            catch (Exception e) when (e is JsonException || e is InvalidOperationException || e is InvalidCastException || e is ArgumentException || e is FormatException || e is OverflowException)
             {
+                // A post without its id, owner or date makes the answer unreadable.
                 return null;
             }
+        }
 
+        private static RssFeed ParsePosts(JObject root, string applicationLanguage)
+        {
             var posts = root["response"] is JObject response ? response["items"] as JArray : null;
             if (posts == null)
             {
