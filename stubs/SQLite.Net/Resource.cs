@@ -1,13 +1,12 @@
 // Stands in for the resource id table of SQLite.Net.Platform.XamarinAndroid, which the app's
-// generated Resource.Designer.cs fills with its own ids.
-namespace SQLite.Net.Platform.XamarinAndroid
+// generated Resource.Designer.cs fills with its own ids. Resource is a namespace here, not a
+// class, so that a `using SQLite.Net.Platform.XamarinAndroid;` in the app does not hide the app's
+// own Resource class.
+namespace SQLite.Net.Platform.XamarinAndroid.Resource
 {
-    public partial class Resource
+    public static class String
     {
-        public class String
-        {
-            public static int ApplicationName;
-            public static int Hello;
-        }
+        public static int ApplicationName;
+        public static int Hello;
     }
 }
