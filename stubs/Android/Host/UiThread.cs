@@ -1,0 +1,201 @@
+// Stand-in for Android's main looper: one UI thread running queued work, with a
+// SynchronizationContext that is current there. Part of the Android stand-in, used by the host
+// (stubs/Device, tests) to run actions on the UI thread and wait until the app is idle.
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Runtime.ExceptionServices;
+using System.Threading;
+
+namespace Android.Host
+{
+    public static class UiThread
+    {
+        private static readonly object Gate = new object();
+        private static readonly Queue<Action> Queue = new Queue<Action>();
+        private static readonly List<Exception> CrashList = new List<Exception>();
+        private static Thread _thread;
+        private static bool _running;
+        private static int _operations;
+        private static long _lastBusy = Stopwatch.GetTimestamp();
+
+        /// <summary>The UI thread's context: Post queues, Send runs and waits (inline on the UI thread).</summary>
+        public static SynchronizationContext Context { get; } = new LooperContext();
+
+        public static bool IsCurrent => Thread.CurrentThread == _thread;
+
+        /// <summary>Exceptions that escaped UI work (on a phone they end the app), oldest first.</summary>
+        public static IReadOnlyList<Exception> Crashes
+        {
+            get
+            {
+                lock (Gate)
+                {
+                    return CrashList.ToArray();
+                }
+            }
+        }
+
+        /// <summary>Queues an action after the work already queued.</summary>
+        public static void Post(Action action)
+        {
+            lock (Gate)
+            {
+                EnsureStarted();
+                Queue.Enqueue(action);
+                Monitor.PulseAll(Gate);
+            }
+        }
+
+        /// <summary>Runs an action on the UI thread and waits for it; its exception is rethrown here.</summary>
+        public static void Run(Action action)
+        {
+            if (IsCurrent)
+            {
+                action();
+                return;
+            }
+            ExceptionDispatchInfo error = null;
+            using (var done = new ManualResetEventSlim())
+            {
+                Post(() =>
+                {
+                    try
+                    {
+                        action();
+                    }
+                    catch (Exception e)
+                    {
+                        error = ExceptionDispatchInfo.Capture(e);
+                    }
+                    finally
+                    {
+                        done.Set();
+                    }
+                });
+                done.Wait();
+            }
+            error?.Throw();
+        }
+
+        public static T Run<T>(Func<T> func)
+        {
+            T result = default;
+            Run(() => { result = func(); });
+            return result;
+        }
+
+        /// <summary>
+        /// Counts work the app awaits outside the queue (async void methods on this context,
+        /// page loads): the app is not idle while any is open.
+        /// </summary>
+        public static void BeginWork()
+        {
+            Interlocked.Increment(ref _operations);
+        }
+
+        public static void EndWork()
+        {
+            Interlocked.Decrement(ref _operations);
+            lock (Gate)
+            {
+                _lastBusy = Stopwatch.GetTimestamp();
+                Monitor.PulseAll(Gate);
+            }
+        }
+
+        /// <summary>
+        /// Waits until nothing is queued or running, no counted work is open (or the open work waits
+        /// for the user: a dialog other than a progress dialog is shown), and this has held for a
+        /// short settle time. Returns false when the timeout passes first.
+        /// </summary>
+        public static bool WaitIdle(TimeSpan timeout)
+        {
+            var settle = TimeSpan.FromMilliseconds(100);
+            var deadline = Stopwatch.GetTimestamp() + (long)(timeout.TotalSeconds * Stopwatch.Frequency);
+            lock (Gate)
+            {
+                while (true)
+                {
+                    var now = Stopwatch.GetTimestamp();
+                    var quiet = Queue.Count == 0 && !_running &&
+                                (Volatile.Read(ref _operations) <= 0 || Phone.AwaitsUser);
+                    var quietFor = TimeSpan.FromSeconds((double)(now - _lastBusy) / Stopwatch.Frequency);
+                    if (quiet && quietFor >= settle)
+                    {
+                        return true;
+                    }
+                    if (now >= deadline)
+                    {
+                        return false;
+                    }
+                    var wait = quiet ? settle - quietFor : TimeSpan.FromMilliseconds(50);
+                    Monitor.Wait(Gate, wait < TimeSpan.FromMilliseconds(1) ? TimeSpan.FromMilliseconds(1) : wait);
+                }
+            }
+        }
+
+        private static void EnsureStarted()
+        {
+            if (_thread != null)
+            {
+                return;
+            }
+            _thread = new Thread(Loop) { IsBackground = true, Name = "main" };
+            _thread.Start();
+        }
+
+        private static void Loop()
+        {
+            SynchronizationContext.SetSynchronizationContext(Context);
+            while (true)
+            {
+                Action action;
+                lock (Gate)
+                {
+                    while (Queue.Count == 0)
+                    {
+                        Monitor.Wait(Gate);
+                    }
+                    action = Queue.Dequeue();
+                    _running = true;
+                }
+                try
+                {
+                    action();
+                }
+                catch (Exception e)
+                {
+                    Console.Error.WriteLine("Unhandled exception on the UI thread: " + e);
+                    lock (Gate)
+                    {
+                        CrashList.Add(e);
+                    }
+                }
+                finally
+                {
+                    SynchronizationContext.SetSynchronizationContext(Context);
+                    lock (Gate)
+                    {
+                        _running = false;
+                        _lastBusy = Stopwatch.GetTimestamp();
+                        Monitor.PulseAll(Gate);
+                    }
+                }
+            }
+        }
+
+        private sealed class LooperContext : SynchronizationContext
+        {
+            public override void Post(SendOrPostCallback d, object state) => UiThread.Post(() => d(state));
+
+            public override void Send(SendOrPostCallback d, object state) => Run(() => d(state));
+
+            public override SynchronizationContext CreateCopy() => this;
+
+            public override void OperationStarted() => BeginWork();
+
+            public override void OperationCompleted() => EndWork();
+        }
+    }
+}
