@@ -7,8 +7,8 @@ namespace MySites.Android.ViewModels
     using System.Threading;
     using System.Threading.Tasks;
     using System.Reactive.Linq;
-    using Android.Content;
-    using Android.Text;
+    using global::Android.Content;
+    using global::Android.Text;
     using Core;
     using Core.CmsStuff;
     using Core.Entities;

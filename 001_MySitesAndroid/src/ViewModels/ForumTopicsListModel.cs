@@ -73,7 +73,7 @@ namespace MySites.Android.ViewModels
 			_errorCallback = errorString =>
 			{
 				_context.ShowToast(errorString, ToastLength.Long);
-				((Activity)_context).Finish();
+				((global::Android.App.Activity)_context).Finish();
 			};
 
 			_forumSettingsFolder = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), "ForumSettings");
