@@ -267,7 +267,7 @@ namespace Android.App
         {
         }
 
-        public static Context Context => (Context)Phone.Application ?? Phone.CurrentActivity;
+        public static Context Context => (Context)Phone.Application ?? (Context)Phone.CurrentActivity ?? Phone.SystemContext;
 
         public static System.Threading.SynchronizationContext SynchronizationContext => UiThread.Context;
 

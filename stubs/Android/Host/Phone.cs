@@ -285,7 +285,7 @@ namespace Android.Host
             foreach (var receiver in receivers.ToList())
             {
                 var snapshot = new Intent(intent);
-                UiThread.Post(() => ((BroadcastReceiver)Activator.CreateInstance(receiver)).OnReceive(Application ?? (Context)CurrentActivity ?? new SystemContext(), snapshot));
+                UiThread.Post(() => ((BroadcastReceiver)Activator.CreateInstance(receiver)).OnReceive(Application.Context, snapshot));
             }
         }
 
@@ -395,8 +395,10 @@ namespace Android.Host
             return item != null && item.IsVisible && item.IsEnabled && menu.Owner is Activity activity && activity.PerformContextItemSelected(item);
         });
 
-        /// <summary>A context for receivers when the app has neither an Application nor an activity.</summary>
-        private sealed class SystemContext : Context
+        /// <summary>The context handed out when the app has neither an Application nor an activity.</summary>
+        internal static Context SystemContext { get; } = new PlainContext();
+
+        private sealed class PlainContext : Context
         {
         }
     }
