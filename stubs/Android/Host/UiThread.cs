@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Runtime.CompilerServices;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 
@@ -193,9 +194,27 @@ namespace Android.Host
 
             public override SynchronizationContext CreateCopy() => this;
 
-            public override void OperationStarted() => BeginWork();
+            // Async void methods tell the context when they start and end; Rx's ObserveOn does too,
+            // for as long as a subscription lives, which is no pending work: its calls are skipped.
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            public override void OperationStarted()
+            {
+                if (!FromRx(new StackFrame(1, false)))
+                {
+                    BeginWork();
+                }
+            }
 
-            public override void OperationCompleted() => EndWork();
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            public override void OperationCompleted()
+            {
+                if (!FromRx(new StackFrame(1, false)))
+                {
+                    EndWork();
+                }
+            }
+
+            private static bool FromRx(StackFrame caller) => caller.GetMethod()?.DeclaringType?.Namespace?.StartsWith("System.Reactive", StringComparison.Ordinal) == true;
         }
     }
 }
