@@ -190,10 +190,11 @@ namespace Android.App
             return OnOptionsItemSelected(item) || MenuFragments.ToList().Any(f => f.OnOptionsItemSelected(item));
         }
 
-        /// <summary>A context item chosen: the activity first, then its fragments.</summary>
+        /// <summary>A context item chosen: the activity first, then its fragments whose menus the user sees (with or without an options menu).</summary>
         public bool PerformContextItemSelected(IMenuItem item)
         {
-            return OnContextItemSelected(item) || MenuFragments.ToList().Any(f => f.OnContextItemSelected(item));
+            var fragments = (this as Support.V4.App.FragmentActivity)?.SupportFragmentManager.Fragments ?? new List<Support.V4.App.Fragment>();
+            return OnContextItemSelected(item) || fragments.Where(f => f.IsMenuVisible && f.UserVisibleHint && f.State >= Support.V4.App.Fragment.Created).Any(f => f.OnContextItemSelected(item));
         }
 
         internal void PerformCreate()

@@ -33,6 +33,7 @@ namespace Android.Support.V4.View
         private int _offscreenPageLimit = 1;
         private IOnPageChangeListener _listener;
         private int _current;
+        private float _downX;
 
         public ViewPager(Context context)
             : base(context)
@@ -78,6 +79,20 @@ namespace Android.Support.V4.View
         public Java.Lang.Object CurrentPage => _pages.TryGetValue(CurrentItem, out var page) ? page : null;
 
         public void SetOnPageChangeListener(IOnPageChangeListener listener) => _listener = listener;
+
+        /// <summary>A sideways drag over a third of the width turns the page: leftwards to the next one.</summary>
+        public override bool OnTouchEvent(MotionEvent e)
+        {
+            if (e.Action == MotionEventActions.Down)
+            {
+                _downX = e.RawX;
+            }
+            else if (e.Action == MotionEventActions.Up && Math.Abs(e.RawX - _downX) > Android.Util.DisplayMetrics.Screen.WidthPixels / 3f)
+            {
+                SetCurrentItem(CurrentItem + (e.RawX < _downX ? 1 : -1), true);
+            }
+            return true;
+        }
 
         /// <summary>Shows another page; PageSelected fires when it differs from the one shown.</summary>
         public void SetCurrentItem(int item, bool smoothScroll)
@@ -261,6 +276,8 @@ namespace Android.Support.V7.App
 
         public abstract int TabCount { get; }
 
+        public abstract Tab SelectedTab { get; }
+
         public abstract Tab GetTabAt(int index);
 
         public abstract class Tab : Java.Lang.Object
@@ -306,6 +323,8 @@ namespace Android.Support.V7.App
         public Drawable Background { get; private set; }
 
         public override int TabCount => _tabs.Count;
+
+        public override Tab SelectedTab => _selected;
 
         public override void SetLogo(int resId) => Logo = resId;
 

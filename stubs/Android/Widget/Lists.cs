@@ -152,6 +152,9 @@ namespace Android.Widget
         /// <summary>How many rows fit on the screen (the host may change it).</summary>
         public static int ScreenRows { get; set; } = 10;
 
+        /// <summary>The height of a row's slot: the screen's height split into ScreenRows; y counts from the list's top.</summary>
+        public static int RowHeight => DisplayMetrics.Screen.HeightPixels / ScreenRows;
+
         public virtual IListAdapter Adapter
         {
             get => _adapter;
