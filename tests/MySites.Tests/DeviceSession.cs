@@ -1,0 +1,98 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Text;
+using System.Threading.Tasks;
+
+namespace MySites.Tests
+{
+    /// <summary>
+    /// The phone as `bash run start` runs it: stubs/Device in a process of its own and a fresh data
+    /// folder, with this run's proxy settings (stubs/Web). Send types a command and returns the
+    /// block the Device printed for it (the echoed command, then the screen).
+    /// </summary>
+    public sealed class DeviceSession : IDisposable
+    {
+        private static readonly TimeSpan ReadTimeout = TimeSpan.FromSeconds(90);
+
+        private readonly Process _process;
+        private readonly string _dataFolder = Path.Combine(Path.GetTempPath(), "mysites-device-" + Guid.NewGuid().ToString("N"));
+        private readonly StringBuilder _errors = new StringBuilder();
+
+        private DeviceSession()
+        {
+            var start = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet")
+            {
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+                StandardOutputEncoding = Encoding.UTF8,
+            };
+            start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Device.dll"));
+            start.Environment["MYSITES_DATA"] = _dataFolder;
+            _process = Process.Start(start);
+            _process.ErrorDataReceived += (_, e) =>
+            {
+                lock (_errors)
+                {
+                    _errors.AppendLine(e.Data);
+                }
+            };
+            _process.BeginErrorReadLine();
+        }
+
+        /// <summary>What the Device printed while the app started: the launcher activity as created, then the idle screen.</summary>
+        public string Launch { get; private set; }
+
+        public static DeviceSession Start()
+        {
+            var session = new DeviceSession();
+            session.Launch = session.ReadBlock();
+            return session;
+        }
+
+        public string Send(string command)
+        {
+            _process.StandardInput.WriteLine(command);
+            return ReadBlock();
+        }
+
+        private string ReadBlock()
+        {
+            var block = new StringBuilder();
+            while (true)
+            {
+                var read = _process.StandardOutput.ReadLineAsync();
+                if (!read.Wait(ReadTimeout) || read.Result == null)
+                {
+                    lock (_errors)
+                    {
+                        throw new InvalidOperationException($"The Device stopped answering. Output:\n{block}\nErrors:\n{_errors}");
+                    }
+                }
+                if (read.Result.Length == 0)
+                {
+                    return block.ToString();
+                }
+                block.AppendLine(read.Result);
+            }
+        }
+
+        public void Dispose()
+        {
+            if (!_process.HasExited)
+            {
+                _process.StandardInput.WriteLine("quit");
+                if (!_process.WaitForExit(5000))
+                {
+                    _process.Kill();
+                }
+            }
+            _process.Dispose();
+            if (Directory.Exists(_dataFolder))
+            {
+                Directory.Delete(_dataFolder, true);
+            }
+        }
+    }
+}
