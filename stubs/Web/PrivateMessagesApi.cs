@@ -3,8 +3,8 @@
 // SignInService; messages are kept in memory per user, and a user's box starts with three
 // messages. Parameters come in the query string (only those take part in the signature).
 //   GET    /pm/messages[?from=A&to=B]           messages (ids A..B inclusive when given)
-//   GET    /pm/info                             {"received":[ids read],"sent":[ids],"new":[ids unread]}
-//   POST   /pm/messages?to=&subject=&text=[&parent=]   {"id":sent copy id}; a known receiver gets it as new
+//   GET    /pm/info                             {"received":[ids],"sent":[ids],"new":[received ids unread]}
+//   POST   /pm/messages?user=&subject=&message=[&parent_id=]   {"id":sent copy id}; a known receiver gets it as new
 //   PUT    /pm/messages/{id}?read=true|false    the changed message
 //   DELETE /pm/messages/{id}                    {"id":id}
 // A message: {"id","user" (the other side),"subject","text" (HTML),"date" (unix s),"box":"received"|"sent","read","parent"}.
@@ -67,7 +67,7 @@ namespace MySites.Stubs.Web
                     case "GET info":
                         return WebResponse.Json(200, new JsonObject
                         {
-                            ["received"] = Ids(box.Where(m => !m.Sent && m.Read)),
+                            ["received"] = Ids(box.Where(m => !m.Sent)),
                             ["sent"] = Ids(box.Where(m => m.Sent)),
                             ["new"] = Ids(box.Where(m => !m.Sent && !m.Read))
                         });
@@ -106,15 +106,15 @@ namespace MySites.Stubs.Web
 
         private WebResponse Send(string user, List<Message> box, WebRequest request)
         {
-            var receiver = request.Param("to");
+            var receiver = request.Param("user");
             var subject = request.Param("subject");
-            var text = request.Param("text");
+            var text = request.Param("message");
             if (string.IsNullOrWhiteSpace(receiver) || string.IsNullOrWhiteSpace(subject) || string.IsNullOrWhiteSpace(text))
             {
-                return Error(400, "to, subject and text are required");
+                return Error(400, "user, subject and message are required");
             }
 
-            int.TryParse(request.Param("parent"), out var parent);
+            int.TryParse(request.Param("parent_id"), out var parent);
             var now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
             var sent = Add(box, receiver, subject, text, now, true, true, parent);
             if (_boxes.TryGetValue(receiver, out var receiverBox))

@@ -90,7 +90,7 @@ namespace MySites.Stubs.Web
 
                 if (post["link"] != null)
                 {
-                    attachments.Add(new JsonObject { ["type"] = "link", ["link"] = new JsonObject { ["url"] = (string)post["link"], ["title"] = "" } });
+                    attachments.Add(new JsonObject { ["type"] = "link", ["link"] = new JsonObject { ["url"] = (string)post["link"] } });
                 }
 
                 return (JsonNode)new JsonObject
