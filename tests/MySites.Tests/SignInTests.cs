@@ -1,0 +1,57 @@
+using System;
+using System.Collections.Generic;
+using System.Net.Http;
+using System.Security.Cryptography;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using MySites.Core;
+using MySites.Core.Api;
+using MySites.Core.Interfaces;
+using Xunit;
+
+namespace MySites.Tests
+{
+    public class SignInTests
+    {
+        // Until the app's MySites.Android.Api.OauthSignatureProvider exists: OAuth 1.0 HMAC-SHA1.
+        private class HmacSha1Signature : IOauthSignatureProvider
+        {
+            public string GetSignature(string sigBaseString, string consumerSecretKey, string requestTokenSecretKey = null)
+            {
+                using (var hmac = new HMACSHA1(Encoding.UTF8.GetBytes(consumerSecretKey + "&" + requestTokenSecretKey)))
+                {
+                    return Convert.ToBase64String(hmac.ComputeHash(Encoding.UTF8.GetBytes(sigBaseString)));
+                }
+            }
+        }
+
+        /// <summary>
+        /// The sign-in as ApiAuthView runs it: request token, the authorize page in a browser that
+        /// stops at the redirect to the callback, access token.
+        /// </summary>
+        public static async Task<AccessTokenResponse> SignInAsync()
+        {
+            ApiAuth.Initialize(new HmacSha1Signature());
+            var auth = new ApiAuth();
+            Assert.True(await auth.GetRequestTokenAsync(CancellationToken.None));
+            Dictionary<string, string> callback;
+            using (var browser = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }))
+            using (var page = await browser.GetAsync(auth.GenerateWebViewUrl()))
+            {
+                callback = page.Headers.Location.GetQueryParamsDictionary();
+            }
+
+            var tokens = await auth.GetAccessTokenAsync(callback["oauth_token"], callback["oauth_verifier"], CancellationToken.None);
+
+            Assert.False(string.IsNullOrEmpty(tokens?.OauthToken) || string.IsNullOrEmpty(tokens.OauthTokenSecret));
+            return tokens;
+        }
+
+        [Fact]
+        public Task SignIn_ThroughTheAuthorizePage_GivesAnAccessToken()
+        {
+            return SignInAsync();
+        }
+    }
+}
