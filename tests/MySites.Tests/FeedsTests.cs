@@ -28,17 +28,20 @@ namespace MySites.Tests
         }
 
         [Theory]
-        [InlineData("http://news.example/", null, "Example News|Example News: photos", CmsType.Unknown)]
-        [InlineData("http://wp.example/", null, "Cooking Notes", CmsType.Wordpress)]
-        [InlineData(null, "http://feeds.example/digest.xml", "Weekly Digest", CmsType.Unknown)]
-        [InlineData("http://vk.com/club5", null, "Garden Club page", CmsType.Vkontakte)]
-        public async Task TryDetectDirectFeed_FindsTheFeedsOfEachKindOfSite(string contentUrl, string feedUrl, string titles, CmsType cmsType)
+        [InlineData("http://news.example/", null, "Example News|Example News: photos", "Generic 3|Generic 2", CmsType.Unknown)]
+        [InlineData("http://wp.example/", null, "Cooking Notes", "Generic 2", CmsType.Wordpress)]
+        [InlineData(null, "http://feeds.example/digest.xml", "Weekly Digest", "Generic 2", CmsType.Unknown)]
+        [InlineData("http://vk.com/club5", null, "Garden Club page", "VkPage 2", CmsType.Vkontakte)]
+        // The forum feed holds the 3 topics of the forum's first page.
+        [InlineData("http://forum.example/", null, "Новости - Клуб горожан|Форум - Клуб горожан", "News 2|Forum 3", CmsType.Ucoz)]
+        public async Task TryDetectDirectFeed_FindsTheFeedsOfEachKindOfSite(string contentUrl, string feedUrl, string titles, string modulesAndItems, CmsType cmsType)
         {
             var status = new LastStatus();
             var result = await FeedsDetector.TryDetectDirectFeed(ToUri(contentUrl), ToUri(feedUrl), CancellationToken.None, status, null, new Settings());
 
             Assert.Equal(titles, string.Join("|", result.DownloadedFeeds.Select(x => x.FeedTitle)));
-            Assert.All(result.DownloadedFeeds, feed => Assert.True(feed.IsActive && feed.Items.Count > 1));
+            Assert.Equal(modulesAndItems, string.Join("|", result.DownloadedFeeds.Select(x => x.ModuleType + " " + x.Items.Count)));
+            Assert.All(result.DownloadedFeeds, feed => Assert.True(feed.IsActive));
             Assert.Equal(cmsType, result.SiteInfo.CmsType);
             Assert.Equal(CmsDetectionStatus.CmsDetected, status.Value);
         }

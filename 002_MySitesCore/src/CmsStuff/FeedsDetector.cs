@@ -42,7 +42,7 @@ namespace MySites.Core.CmsStuff
                 percent.ReportStatus(30);
 
                 RssFeedsDetector detector = null;
-                foreach (var candidate in new RssFeedsDetector[] { new VkontakteDetector(), new DirectRssFeedDetector(), new WordpressRssFeedsDetector() })
+                foreach (var candidate in new RssFeedsDetector[] { new VkontakteDetector(), new DirectRssFeedDetector(), new WordpressRssFeedsDetector(), new UcozRssFeedsDetector() })
                 {
                     if (await candidate.CanProcessCurrentUrl(url, token, genericInfo.DownloadedContentResult).ConfigureAwait(false))
                     {
