@@ -153,7 +153,8 @@ namespace Android.Host
                         Application.OnCreate();
                     }
                 }
-                var launcher = app.GetTypes().First(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
+                var launcher = app.GetTypes().FirstOrDefault(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true)
+                               ?? throw new InvalidOperationException(app.GetName().Name + " has no activity with MainLauncher = true");
                 var intent = new Intent(Intent.ActionMain) { Component = new ComponentName(launcher) }.AddCategory(Intent.CategoryLauncher);
                 StartActivity(intent);
             });
