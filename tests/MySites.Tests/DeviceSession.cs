@@ -16,11 +16,12 @@ namespace MySites.Tests
         private static readonly TimeSpan ReadTimeout = TimeSpan.FromSeconds(90);
 
         private readonly Process _process;
-        private readonly string _dataFolder = Path.Combine(Path.GetTempPath(), "mysites-device-" + Guid.NewGuid().ToString("N"));
         private readonly StringBuilder _errors = new StringBuilder();
 
-        private DeviceSession()
+        private DeviceSession(Action<string> prepare)
         {
+            Directory.CreateDirectory(DataFolder);
+            prepare?.Invoke(DataFolder);
             var start = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet")
             {
                 RedirectStandardInput = true,
@@ -29,7 +30,7 @@ namespace MySites.Tests
                 StandardOutputEncoding = Encoding.UTF8,
             };
             start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Device.dll"));
-            start.Environment["MYSITES_DATA"] = _dataFolder;
+            start.Environment["MYSITES_DATA"] = DataFolder;
             _process = Process.Start(start);
             _process.ErrorDataReceived += (_, e) =>
             {
@@ -41,12 +42,16 @@ namespace MySites.Tests
             _process.BeginErrorReadLine();
         }
 
+        /// <summary>The app's data folder (shared_prefs/, databases/, cache/, files/), removed at the end.</summary>
+        public string DataFolder { get; } = Path.Combine(Path.GetTempPath(), "mysites-device-" + Guid.NewGuid().ToString("N"));
+
         /// <summary>What the Device printed while the app started: the launcher activity as created, then the idle screen.</summary>
         public string Launch { get; private set; }
 
-        public static DeviceSession Start()
+        /// <summary>Starts the phone; prepare may put files into the data folder first.</summary>
+        public static DeviceSession Start(Action<string> prepare = null)
         {
-            var session = new DeviceSession();
+            var session = new DeviceSession(prepare);
             session.Launch = session.ReadBlock();
             return session;
         }
@@ -89,10 +94,7 @@ namespace MySites.Tests
                 }
             }
             _process.Dispose();
-            if (Directory.Exists(_dataFolder))
-            {
-                Directory.Delete(_dataFolder, true);
-            }
+            Directory.Delete(DataFolder, true);
         }
     }
 }
