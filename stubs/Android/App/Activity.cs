@@ -40,7 +40,7 @@ namespace Android.App
         /// <summary>The options menu as last built (null before the first build), for the host to show.</summary>
         public IMenu OptionsMenu { get; private set; }
 
-        /// <summary>The title-bar spinner set by SetProgressBarIndeterminateVisibility.</summary>
+        /// <summary>The title-bar spinner set by SetProgressBarIndeterminateVisibility (shown only when the window asked for it).</summary>
         public bool ProgressBarIndeterminateVisible { get; private set; }
 
         /// <summary>The enter and exit animations last asked for by OverridePendingTransition.</summary>
@@ -131,7 +131,7 @@ namespace Android.App
 
         public void SetTitle(int titleId) => Title = Resources.GetString(titleId);
 
-        public void SetProgressBarIndeterminateVisibility(bool visible) => ProgressBarIndeterminateVisible = visible;
+        public void SetProgressBarIndeterminateVisibility(bool visible) => ProgressBarIndeterminateVisible = visible && Window.HasFeature(WindowFeatures.IndeterminateProgress);
 
         public void OverridePendingTransition(int enterAnim, int exitAnim) => PendingTransition = (enterAnim, exitAnim);
 

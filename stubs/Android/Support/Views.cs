@@ -245,6 +245,8 @@ namespace Android.Support.V7.App
 
         public abstract void SetLogo(int resId);
 
+        public abstract void SetIcon(Drawable icon);
+
         public abstract void SetDisplayHomeAsUpEnabled(bool showHomeAsUp);
 
         public abstract void SetHomeButtonEnabled(bool enabled);
@@ -299,6 +301,8 @@ namespace Android.Support.V7.App
 
         public int Logo { get; private set; }
 
+        public Drawable Icon { get; private set; }
+
         public bool DisplayHomeAsUp { get; private set; }
 
         public bool HomeButtonEnabled { get; private set; }
@@ -308,6 +312,8 @@ namespace Android.Support.V7.App
         public override int TabCount => _tabs.Count;
 
         public override void SetLogo(int resId) => Logo = resId;
+
+        public override void SetIcon(Drawable icon) => Icon = icon;
 
         public override void SetDisplayHomeAsUpEnabled(bool showHomeAsUp) => DisplayHomeAsUp = showHomeAsUp;
 
@@ -392,6 +398,8 @@ namespace Android.Support.V7.App
         private ActionBar _actionBar;
 
         public ActionBar SupportActionBar => _actionBar ??= new ActionBarImpl(this);
+
+        public bool SupportRequestWindowFeature(int featureId) => Window.RequestFeature((WindowFeatures)featureId);
 
         public void SetSupportProgressBarIndeterminateVisibility(bool visible) => SetProgressBarIndeterminateVisibility(visible);
     }

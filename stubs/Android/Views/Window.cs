@@ -20,6 +20,22 @@ namespace Android.Views
         public SoftInput SoftInputMode { get; private set; }
 
         public void SetSoftInputMode(SoftInput mode) => SoftInputMode = mode;
+
+        private readonly System.Collections.Generic.HashSet<WindowFeatures> _features = new System.Collections.Generic.HashSet<WindowFeatures>();
+
+        /// <summary>Asks for a window decoration (the title-bar spinner); must come before the content view.</summary>
+        public bool RequestFeature(WindowFeatures featureId)
+        {
+            _features.Add(featureId);
+            return true;
+        }
+
+        public bool HasFeature(WindowFeatures feature) => _features.Contains(feature);
+    }
+
+    public enum WindowFeatures
+    {
+        IndeterminateProgress = 5,
     }
 
     [Flags]

@@ -37,8 +37,21 @@ namespace Android.Widget
 
         public abstract View GetView(int position, View convertView, ViewGroup parent);
 
-        /// <summary>The lists showing this adapter lay out their rows again.</summary>
-        public void NotifyDataSetChanged() => DataSetChanged?.Invoke();
+        private readonly List<Android.Database.DataSetObserver> _observers = new List<Android.Database.DataSetObserver>();
+
+        public void RegisterDataSetObserver(Android.Database.DataSetObserver observer) => _observers.Add(observer);
+
+        public void UnregisterDataSetObserver(Android.Database.DataSetObserver observer) => _observers.Remove(observer);
+
+        /// <summary>The lists showing this adapter lay out their rows again; registered observers hear of it.</summary>
+        public void NotifyDataSetChanged()
+        {
+            DataSetChanged?.Invoke();
+            foreach (var observer in _observers.ToArray())
+            {
+                observer.OnChanged();
+            }
+        }
     }
 
     public class ArrayAdapter<T> : BaseAdapter
@@ -341,5 +354,14 @@ namespace Android.Widget
             : base(context, attrs)
         {
         }
+    }
+}
+
+namespace Android.Database
+{
+    /// <summary>Told when an adapter's data changes (BaseAdapter.RegisterDataSetObserver).</summary>
+    public abstract class DataSetObserver : Java.Lang.Object
+    {
+        public abstract void OnChanged();
     }
 }
