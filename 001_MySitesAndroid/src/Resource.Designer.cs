@@ -3107,6 +3107,9 @@ namespace MySites.Android {
 			// aapt resource value: 0x7f0b007f
 			public const int NoNewStories = 2131427455;
 			
+			// aapt resource value: 0x7f0b00d8
+			public const int No = 2131427544;
+			
 			// aapt resource value: 0x7f0b008c
 			public const int NoThanks = 2131427468;
 			
