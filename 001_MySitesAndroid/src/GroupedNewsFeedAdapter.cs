@@ -107,7 +107,7 @@ namespace MySites.Android
             return position;
         }
 
-        public int Count
+        public override int Count
         {
             get { return _count; }
         }
@@ -131,7 +131,7 @@ namespace MySites.Android
             get { return _updateBitmapSubject.Publish(); }
         }
 
-        public View GetView(int position, View convertView, ViewGroup parent)
+        public override View GetView(int position, View convertView, ViewGroup parent)
         {
             if (_items == null)
             {

@@ -150,7 +150,7 @@ namespace MySites.Android.Fragments
 
             SetCatalogTextViewTitle();
 
-            _languagesTextView.SetCommand(_viewModel.ChangeCatalogCommand, setEnable: enable => _languagesTextView.Enabled = enable);
+            _languagesTextView.SetCommand(_viewModel.ChangeCatalogCommand, canExecuteChangedCallback: enable => _languagesTextView.Enabled = enable);
 
 
             // A failure while creating the adapter is reported to analytics along with which

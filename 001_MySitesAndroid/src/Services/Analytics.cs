@@ -22,7 +22,7 @@ namespace MySites.Android.Services
             _tracker.Send(builder.Build());
         }
 
-        public void SendEvent(string category, string action, string label, int value)
+        public void SendEvent(string category, string action, string label = null, int value = 0)
         {
             var eventHit = new HitBuilders.EventBuilder()
                 .SetCategory(category)

@@ -74,10 +74,11 @@ namespace MySites.Android.ViewModels
             _showProgressBar = showProgressBar;
         }
 
-        public BaseModel(BaseActivity context, Uri faviconUrl)
+        public BaseModel(BaseActivity context, Uri faviconUrl = null)
         {
             _context = context;
             _faviconUrl = faviconUrl;
+            CurrentLanguage = new AppSettingsManager(context).ApplicationLanguage;
 
             _cancellationTokenSource = new CancellationTokenSource();
         }

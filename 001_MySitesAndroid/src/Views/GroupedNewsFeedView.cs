@@ -112,14 +112,14 @@ namespace MySites.Android.Views
 				.Items
 				.Where(x => x.GroupItemsType.FullName == typeof(FeedWithTitleModel).FullName)
 				.Select(group => group.Items)
-				.SelectMany(items => items)
+				.SelectMany(items => items.Cast<FeedWithTitleModel>())
 				.ToList();
 
 			_pmItems = _viewModel
 				.Items
 				.Where(x => x.GroupItemsType.FullName == typeof(PrivateMessage).FullName)
 				.Select(group => group.Items)
-				.SelectMany(x => x)
+				.SelectMany(x => x.Cast<PrivateMessage>())
 				.ToList();
 
 			// The flattened lists are handed to the adapter as well, so they must be built before
