@@ -1,5 +1,5 @@
-// Stand-in for Android.Views Window, IWindowManager, Display, MotionEvent, GestureDetector and
-// GravityFlags (Mono.Android).
+// Stand-in for Android.Views Window (with its requested features), IWindowManager, Display,
+// MotionEvent, GestureDetector and GravityFlags (Mono.Android).
 using System;
 using Android.App;
 using Android.Util;

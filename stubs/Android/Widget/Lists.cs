@@ -1,7 +1,7 @@
 // Stand-in for the list widgets of Android.Widget (Mono.Android): ListView and GridView ask their
 // adapter for Count and GetView for the rows on screen, recycling row views, and lay out again
 // after the current UI work when the adapter changes; item clicks, long-press context menus,
-// footers and scrolling.
+// footers and scrolling; Android.Database.DataSetObserver for adapters' observers.
 using System;
 using System.Collections.Generic;
 using System.Linq;
