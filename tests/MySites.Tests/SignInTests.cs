@@ -1,38 +1,24 @@
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
-using System.Security.Cryptography;
-using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using MySites.Android.Api;
 using MySites.Core;
 using MySites.Core.Api;
-using MySites.Core.Interfaces;
 using Xunit;
 
 namespace MySites.Tests
 {
     public class SignInTests
     {
-        // Until the app's MySites.Android.Api.OauthSignatureProvider exists: OAuth 1.0 HMAC-SHA1.
-        private class HmacSha1Signature : IOauthSignatureProvider
-        {
-            public string GetSignature(string sigBaseString, string consumerSecretKey, string requestTokenSecretKey = null)
-            {
-                using (var hmac = new HMACSHA1(Encoding.UTF8.GetBytes(consumerSecretKey + "&" + requestTokenSecretKey)))
-                {
-                    return Convert.ToBase64String(hmac.ComputeHash(Encoding.UTF8.GetBytes(sigBaseString)));
-                }
-            }
-        }
-
         /// <summary>
         /// The sign-in as ApiAuthView runs it: request token, the authorize page in a browser that
         /// stops at the redirect to the callback, access token.
         /// </summary>
         public static async Task<AccessTokenResponse> SignInAsync()
         {
-            ApiAuth.Initialize(new HmacSha1Signature());
+            ApiAuth.Initialize(new OauthSignatureProvider());
             var auth = new ApiAuth();
             Assert.True(await auth.GetRequestTokenAsync(CancellationToken.None));
             Dictionary<string, string> callback;
