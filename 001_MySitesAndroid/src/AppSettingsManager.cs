@@ -2,11 +2,9 @@ using System;
 using System.Linq;
 using System.Text;
 using Android.Content;
-using MySites.Core.Factories;
 using MySites.Core.Interfaces;
 using Android.Preferences;
 using MySites.Core.Enums;
-using MySites.Core.Helpers;
 using System.Globalization;
 
 namespace MySites.Android

@@ -13,7 +13,6 @@ using Android.Support.V4.Widget;
 using Android.Text;
 using Android.Views;
 using Android.Widget;
-using MySites.Android.Activities;
 using MySites.Android.Adapters;
 using MySites.Android.CustomControls;
 using MySites.Android.Services;

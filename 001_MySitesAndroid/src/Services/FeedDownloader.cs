@@ -1,6 +1,4 @@
-using MySites.Android.Services.Samlib;
 using MySites.Core.Entities;
-using MySites.Core.Helpers;
 
 namespace MySites.Android.Services
 {

@@ -478,8 +478,8 @@ namespace MySites.Android.Views
 				{
 					ThreadPool.QueueUserWorkItem(_ =>
 					{
-						var block = HtmlToSpansConverter.FromHtml(item.FeedItem.Description, _screenWidth, parsePicture: true, fromUrl: item.HostName,
-							parseType: 1);
+						var block = HtmlToSpansConverter.FromHtml(item.FeedItem.Description, _screenWidth, parseImages: true, host: item.HostName,
+							maxImagesNumber: 1);
 						if (_relativeSizeSpan != null)
 							block.SetSpan(_relativeSizeSpan, 0, block.Length(), SpanTypes.ExclusiveExclusive);
 						item.ParsedBlocks = block;

@@ -40,6 +40,34 @@ namespace Android.Text.Style
     {
     }
 
+    public class SuperscriptSpan : Java.Lang.Object
+    {
+    }
+
+    public class SubscriptSpan : Java.Lang.Object
+    {
+    }
+
+    public class TypefaceSpan : Java.Lang.Object
+    {
+        public TypefaceSpan(string family)
+        {
+            Family = family;
+        }
+
+        public string Family { get; }
+    }
+
+    public class ForegroundColorSpan : Java.Lang.Object
+    {
+        public ForegroundColorSpan(int color)
+        {
+            ForegroundColor = color;
+        }
+
+        public int ForegroundColor { get; }
+    }
+
     public class URLSpan : Java.Lang.Object
     {
         public URLSpan(string url)

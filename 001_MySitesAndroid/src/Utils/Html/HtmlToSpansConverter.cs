@@ -19,7 +19,7 @@ namespace MySites.Android.Utils.Html
 	internal static partial class HtmlToSpansConverter
 	{
 		public static SpannableStringBuilder FromHtml(string source, double desiredWidth, bool parseImages,
-			string host, int maxImagesNumber)
+			string host, int maxImagesNumber = int.MaxValue)
 		{
 			var document = new HtmlDocument();
 			document.LoadHtml(source);
@@ -28,7 +28,7 @@ namespace MySites.Android.Utils.Html
 		}
 
 		public static SpannableStringBuilder FromHtml(HtmlDocument document, double desiredWidth, bool parseImages,
-			string host, int maxImagesNumber)
+			string host, int maxImagesNumber = int.MaxValue)
 		{
 			var converter = new HtmlToSpannedConverter(document, desiredWidth, parseImages, host, maxImagesNumber);
 			return converter.Convert();
