@@ -137,6 +137,21 @@ namespace MySites.Core
             }
         }
 
+        /// <summary>
+        /// Deletes the site with its feeds, their items, its private messages and its forum state.
+        /// </summary>
+        public Task RemoveSiteAsync(SiteEntity site)
+        {
+            return Run(c => c.RunInTransaction(() =>
+            {
+                c.Execute("DELETE FROM RssFeedItem WHERE SiteId = ?", site.Id);
+                c.Execute("DELETE FROM RssFeed WHERE SiteId = ?", site.Id);
+                c.Execute("DELETE FROM PrivateMessage WHERE SiteId = ?", site.Id);
+                c.Execute("DELETE FROM ForumTopicLastComment WHERE SiteId = ?", site.Id);
+                c.Execute("DELETE FROM SiteEntity WHERE Id = ?", site.Id);
+            }));
+        }
+
         public Task<List<RssFeed>> GetRssFeedsForSiteAsync(SiteEntity site)
         {
             return Run(c => c.Query<RssFeed>("SELECT * FROM RssFeed WHERE SiteId = ?", site.Id));
