@@ -377,12 +377,13 @@ namespace MySites.Stubs.Device
             return id != 0 ? id : throw new CommandException("unknown id " + name);
         }
 
-        /// <summary>The view shown with this id (in the current page of a pager, outside hidden views).</summary>
+        /// <summary>The view shown with this id (in the open dialog's view first, in the current page of a pager, outside hidden views).</summary>
         private static View Find(string name)
         {
             var id = IdOf(name);
             var root = Phone.Foreground ? Phone.CurrentActivity?.Window.DecorView : null;
-            return (root == null ? null : ScreenPrinter.ShownViews(root).FirstOrDefault(v => v.Id == id))
+            return new[] { (Phone.Dialog as AlertDialog)?.CustomView, root }.Where(r => r != null)
+                       .SelectMany(ScreenPrinter.ShownViews).FirstOrDefault(v => v.Id == id)
                    ?? throw new CommandException("no " + name + " is shown");
         }
 

@@ -1,7 +1,8 @@
 // Stand-in for the phone's screen: prints, as text, what the user sees (the activity and its action
 // bar, the shown views with their id names and states, each list's rows as its adapter built them,
-// preferences, the open dialog and context menu) and what came up since the last print (toasts,
-// notifications, alarms set, intents handed to other apps, crashes). Read on the UI thread.
+// preferences, the open dialog with the views set into it, and context menu) and what came up
+// since the last print (toasts, notifications, alarms set, intents handed to other apps, crashes).
+// Read on the UI thread.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -234,6 +235,10 @@ namespace MySites.Stubs.Device
                     sb.Append($" {progress.Progress}/{progress.Max}");
                 }
                 sb.AppendLine();
+                if (alert.CustomView != null)
+                {
+                    AppendView(sb, alert.CustomView, 1);
+                }
                 if (alert.Items != null)
                 {
                     sb.AppendLine("  items: " + string.Join(" | ", alert.Items.Select((item, i) => i + " " + Quote(item))));

@@ -1,10 +1,11 @@
 // Stand-in for Android.App.Dialog, AlertDialog (+ Builder) and ProgressDialog (Mono.Android): a
-// shown dialog is kept by the Phone for the host to show, and its buttons and items are chosen
-// through Click and ClickItem.
+// shown dialog is kept by the Phone for the host to show (with the view set into it), and its
+// buttons and items are chosen through Click and ClickItem.
 using System;
 using System.Collections.Generic;
 using Android.Content;
 using Android.Host;
+using Android.Views;
 
 namespace Android.App
 {
@@ -75,6 +76,9 @@ namespace Android.App
 
         public string[] Items { get; private set; }
 
+        /// <summary>The view set into the dialog (SetView), for the host to show and reach.</summary>
+        public View CustomView { get; private set; }
+
         /// <summary>The button texts by DialogButtonType, for the host to show.</summary>
         public IReadOnlyDictionary<DialogButtonType, string> Buttons
         {
@@ -90,6 +94,8 @@ namespace Android.App
         }
 
         public void SetMessage(string message) => Message = message;
+
+        public void SetView(View view) => CustomView = view;
 
         public void SetButton(int whichButton, string text, EventHandler<DialogClickEventArgs> handler) => _buttons[whichButton] = (text, handler);
 
@@ -135,6 +141,8 @@ namespace Android.App
             public Builder SetMessage(int messageId) => Set(() => _dialog.SetMessage(_context.Resources.GetString(messageId)));
 
             public Builder SetMessage(string message) => Set(() => _dialog.SetMessage(message));
+
+            public Builder SetView(View view) => Set(() => _dialog.SetView(view));
 
             public Builder SetItems(string[] items, EventHandler<DialogClickEventArgs> handler) => Set(() => _dialog.SetItems(items, handler));
 
