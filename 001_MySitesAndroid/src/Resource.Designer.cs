@@ -2389,6 +2389,9 @@ namespace MySites.Android {
 			// aapt resource value: 0x7f0a0100
 			public const int newPrivateMessageView_subjectEdit = 2131362048;
 			
+			// aapt resource value: 0x7f0a012b
+			public const int newSiteUrl = 2131362091;
+			
 			// aapt resource value: 0x7f0a0101
 			public const int news_item_root = 2131362049;
 			
