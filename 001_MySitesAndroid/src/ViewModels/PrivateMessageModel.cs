@@ -344,5 +344,7 @@ namespace MySites.Android.ViewModels
         }
 
         public DelegateCommand SendReplyCommand { get { return _sendReplyCommand; } }
+
+        public DelegateCommand DeleteMessageCommand { get { return _deleteMessageCommand; } }
     }
 }
