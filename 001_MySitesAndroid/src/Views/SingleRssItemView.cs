@@ -533,7 +533,7 @@ namespace MySites.Android.Views
                     {
                         try
                         {
-                            var directory = System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments);
+                            var directory = System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData);
                             if (!Directory.Exists(directory))
                                 return null;
                             using (var fstream = File.OpenRead(Path.Combine(directory, "newsfeed")))

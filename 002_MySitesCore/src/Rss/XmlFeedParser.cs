@@ -57,7 +57,8 @@ namespace MySites.Core.Rss
                 feed.Items.Add(new RssFeedItem
                 {
                     Title = title,
-                    Description = (string)item.Element("description"),
+                    // The app renders descriptions as HTML, so none is an empty one.
+                    Description = (string)item.Element("description") ?? string.Empty,
                     Content = (string)item.Element(ContentNs + "encoded"),
                     ItemContentUrl = link,
                     PubDateTime = ParseDate((string)item.Element("pubDate") ?? (string)item.Element(DcNs + "date")),
@@ -81,7 +82,7 @@ namespace MySites.Core.Rss
                 feed.Items.Add(new RssFeedItem
                 {
                     Title = title,
-                    Description = Text(entry.Element(AtomNs + "summary")),
+                    Description = Text(entry.Element(AtomNs + "summary")) ?? string.Empty,
                     Content = Text(entry.Element(AtomNs + "content")),
                     ItemContentUrl = link,
                     PubDateTime = ParseDate((string)entry.Element(AtomNs + "published") ?? (string)entry.Element(AtomNs + "updated")),

@@ -139,6 +139,13 @@ namespace Android.Host
         public static void Start(Assembly app)
         {
             AppResources.AppAssembly = app;
+            // As on the phone, the app's special folders (Environment.GetFolderPath: Personal,
+            // MyDocuments, LocalApplicationData…) lie in its files folder and exist.
+            var files = DataFolder("files");
+            Directory.CreateDirectory(Path.Combine(files, ".local", "share"));
+            Environment.SetEnvironmentVariable("HOME", files);
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", null);
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", null);
             UiThread.Run(() =>
             {
                 if (Application == null)
