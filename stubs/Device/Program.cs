@@ -323,7 +323,8 @@ namespace MySites.Stubs.Device
 
         /// <summary>
         /// A long press on row &lt;from&gt;, then the finger moves one row slot at a time to the slot
-        /// of row &lt;to&gt; and lifts; the list lays out again between the moves.
+        /// of row &lt;to&gt; and lifts; the list lays out again between the moves, so the touches go
+        /// to the list (as to the view that took the press), not to a row.
         /// </summary>
         private static void Drag(string[] args)
         {
@@ -332,7 +333,7 @@ namespace MySites.Stubs.Device
                 var l = FindList(args[0]);
                 return (l, Position(l, args[1]), Position(l, args[2]));
             });
-            var target = UiThread.Run(() => Row(list, from));
+            View target = list;
             var x = 240f;
             var y = UiThread.Run(() => RowY(list, from));
             var down = SystemClock.ElapsedRealtime();
@@ -377,13 +378,17 @@ namespace MySites.Stubs.Device
             return id != 0 ? id : throw new CommandException("unknown id " + name);
         }
 
-        /// <summary>The view shown with this id (in the open dialog's view first, in the current page of a pager, outside hidden views).</summary>
+        /// <summary>
+        /// The view shown with this id (in the current page of a pager, outside hidden views) that
+        /// lies on top: the open dialog's view above the activity, a later drawn view above an
+        /// earlier one.
+        /// </summary>
         private static View Find(string name)
         {
             var id = IdOf(name);
             var root = Phone.Foreground ? Phone.CurrentActivity?.Window.DecorView : null;
-            return new[] { (Phone.Dialog as AlertDialog)?.CustomView, root }.Where(r => r != null)
-                       .SelectMany(ScreenPrinter.ShownViews).FirstOrDefault(v => v.Id == id)
+            return new[] { root, (Phone.Dialog as AlertDialog)?.CustomView }.Where(r => r != null)
+                       .SelectMany(ScreenPrinter.ShownViews).LastOrDefault(v => v.Id == id)
                    ?? throw new CommandException("no " + name + " is shown");
         }
 

@@ -44,7 +44,7 @@ namespace MySites.Android.CustomControls
 
         public override bool OnTouchEvent(MotionEvent e)
         {
-            var position = PositionOf(e.Target);
+            var position = PointToPosition((int)e.GetX(), (int)e.GetY());
             switch (e.Action)
             {
                 case MotionEventActions.Down:
@@ -120,30 +120,6 @@ namespace MySites.Android.CustomControls
                 adapter.MobileCellPosition = int.MinValue;
             }
             InvalidateViews();
-        }
-
-        /// <summary>
-        /// The adapter position of the row holding the view, -1 when it is not on a row.
-        /// </summary>
-        private int PositionOf(View touched)
-        {
-            var rows = LastVisiblePosition - FirstVisiblePosition + 1;
-            for (var view = touched; view != null; view = view.Parent as View)
-            {
-                if (view.Parent != this)
-                {
-                    continue;
-                }
-                for (var i = 0; i < rows; i++)
-                {
-                    if (GetChildAt(i) == view)
-                    {
-                        return FirstVisiblePosition + i;
-                    }
-                }
-                return -1;
-            }
-            return -1;
         }
     }
 }

@@ -194,6 +194,13 @@ namespace Android.Widget
 
         public Drawable Selector { get; set; } = new ColorDrawable(new Color(0));
 
+        /// <summary>The position of the row shown at (x, y), y in row slots from the list's top; -1 for none.</summary>
+        public int PointToPosition(int x, int y)
+        {
+            var position = FirstVisiblePosition + y / RowHeight;
+            return y >= 0 && position <= LastVisiblePosition ? position : -1;
+        }
+
         private readonly List<View> _footers = new List<View>();
 
         public void SetOnScrollListener(IOnScrollListener listener) => _scrollListener = listener;
