@@ -4,8 +4,9 @@ namespace MySites.Tests
 {
     public class AppStartTests
     {
-        // J1/J5: the launcher's splash screen passes to the main screen with its three pages.
-        [Fact(Skip = "SplashActivity and MainActivity are still left out of the app build (MySites.Android.csproj)")]
+        // J1/J5: the launcher's splash screen passes to the main screen with its three pages, where the
+        // empty sites page opens the add-site dialog.
+        [Fact]
         public void StartShowsTheMainScreenWithItsThreePages()
         {
             using var phone = DeviceSession.Start();
@@ -16,6 +17,9 @@ namespace MySites.Tests
             Assert.Contains("sites_list_btn ImageButton image=sites_list_page_btn_selected", main);
             Assert.Contains("favorites_btn ImageButton image=favorites_page_btn", main);
             Assert.Contains("catalog_btn ImageButton image=catalog_page_btn", main);
+            // No site yet: the sites page asks for one.
+            Assert.Contains("list ListView 0 rows", main);
+            Assert.Contains("dialog \"Site address\"", main);
         }
     }
 }
