@@ -10,6 +10,8 @@ using Xunit;
 
 namespace MySites.Tests
 {
+    // Database keeps one database path for the process, so these run one at a time.
+    [Collection("Database")]
     public class DatabaseTests : IDisposable
     {
         private readonly string _path = Path.Combine(Path.GetTempPath(), "mysites-test-" + Guid.NewGuid() + ".db");

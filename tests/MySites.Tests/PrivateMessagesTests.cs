@@ -9,6 +9,8 @@ using Xunit;
 
 namespace MySites.Tests
 {
+    // Database keeps one database path for the process, so these run one at a time.
+    [Collection("Database")]
     public class PrivateMessagesTests : WebTest
     {
         [Fact]

@@ -9,9 +9,6 @@ using MySites.Core.Interfaces;
 using SQLite.Net.Platform.XamarinAndroid;
 using Xunit;
 
-// The core keeps one database path per process, so test classes must not run at once.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace MySites.Tests
 {
     /// <summary>
