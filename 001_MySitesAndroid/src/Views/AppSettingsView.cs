@@ -48,7 +48,7 @@ namespace MySites.Android.Views
 			{
 				// The alarm is rebuilt on every frequency change: the matching PendingIntent is
 				// cancelled first, so at most one repeating alarm stays set.
-				var alarmIntent = new Intent(this, typeof (AlarmManager));
+				var alarmIntent = new Intent(this, typeof (AlarmReceiver));
 				var pendingIntent = PendingIntent.GetBroadcast(this, 0, alarmIntent, PendingIntentFlags.UpdateCurrent);
 				// The stored value is in minutes, parsed with invariant culture; "30" is the
 				// default when nothing is stored and -1 turns background sync off.
@@ -58,7 +58,7 @@ namespace MySites.Android.Views
 				// The first run is one minute after the elapsed-realtime clock; for example "30"
 				// repeats every 30*60*1000 = 1,800,000 ms.
 				if (minutes != -1)
-					alarmManager.SetInexactRepeating(AlarmType.RtcWakeup, SystemClock.ElapsedRealtime() + 60 * 1000, minutes*1000*60, pendingIntent);
+					alarmManager.SetInexactRepeating(AlarmType.ElapsedRealtimeWakeup, SystemClock.ElapsedRealtime() + 60 * 1000, minutes*1000*60, pendingIntent);
 			}
 			// This switch runs after the alarm block, so "sync_network" also raises its
 			// SyncFrequency event here.
