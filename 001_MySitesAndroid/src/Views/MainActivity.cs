@@ -91,6 +91,7 @@ namespace MySites.Android.Views
 
             // Tabs are added after the pager is set up, because OnTabSelected reads _viewPager.
             // Tab positions match pager indexes.
+            SupportActionBar.NavigationMode = (int)ActionBarNavigationMode.Tabs;
             foreach( var pageTitle in _pageTitles )
             {
                 SupportActionBar.AddTab( SupportActionBar.NewTab().SetText( pageTitle ).SetTabListener( this ) );
