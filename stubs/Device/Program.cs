@@ -9,6 +9,7 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using Android.App;
 using Android.Content;
+using Android.Net;
 using Android.Host;
 using Android.OS;
 using Android.Preferences;
@@ -28,11 +29,43 @@ namespace MySites.Stubs.Device
 
         private static readonly ScreenPrinter Screen = new ScreenPrinter();
 
+        /// <summary>Set while the app runs; cleared when the Device ends by itself.</summary>
+        private static bool _running = true;
+
         private static int Main()
+        {
+            // The app may end its process itself (Environment.Exit): the block then says so and
+            // shows the screen as the app left it.
+            AppDomain.CurrentDomain.ProcessExit += (_, _) =>
+            {
+                if (_running)
+                {
+                    Console.WriteLine("ended: the app ended its process");
+                    Screen.PrintNow();
+                    Console.WriteLine();
+                }
+            };
+            try
+            {
+                return Run();
+            }
+            finally
+            {
+                _running = false;
+            }
+        }
+
+        private static int Run()
         {
             var echo = Console.IsInputRedirected;
             try
             {
+                // MYSITES_NETWORK: the phone's network from the start, wifi (default), mobile or none.
+                var network = Environment.GetEnvironmentVariable("MYSITES_NETWORK");
+                if (!string.IsNullOrEmpty(network))
+                {
+                    Phone.Network = network == "none" ? null : Enum.Parse<ConnectivityType>(network, true);
+                }
                 Phone.Start(typeof(MySites.Android.Resource).Assembly);
                 // The launch runs after Start's own UI work: once this returns the launcher activity is created.
                 UiThread.Run(() => { });

@@ -1,7 +1,7 @@
 // Stand-in for the phone's screen: prints, as text, what the user sees (the activity and its action
 // bar, the shown views with their id names and states, each list's rows as its adapter built them,
 // preferences, the open dialog with the views set into it, and context menu) and what came up
-// since the last print (toasts, notifications, alarms set, intents handed to other apps, crashes).
+// since the last print (toasts, notifications, alarms set or cancelled, intents handed to other apps, crashes).
 // Read on the UI thread.
 using System;
 using System.Collections.Generic;
@@ -12,6 +12,8 @@ using Android.Content;
 using Android.Host;
 using Android.Preferences;
 using Android.Support.V4.Widget;
+using Android.Text;
+using Android.Text.Style;
 using Android.Support.V7.App;
 using Android.Views;
 using Android.Webkit;
@@ -29,8 +31,12 @@ namespace MySites.Stubs.Device
         private int _toasts;
         private int _intents;
         private int _crashes;
+        private List<AlarmManager.Alarm> _alarms = new List<AlarmManager.Alarm>();
 
         public void Print() => Console.Write(UiThread.Run(Render));
+
+        /// <summary>Prints from the thread at hand, for when the UI thread is ending the process.</summary>
+        public void PrintNow() => Console.Write(Render());
 
         /// <summary>The views of a tree the user can see: shown ones, and only the current page of a pager.</summary>
         public static IEnumerable<View> ShownViews(View root)
@@ -173,6 +179,12 @@ namespace MySites.Stubs.Device
                     break;
                 case TextView text when text.Text.Length > 0:
                     parts.Add(Quote(text.Text));
+                    // A size span over the whole text shows as its factor, e.g. "size x1.25".
+                    if (text.TextFormatted is ISpanned spanned && spanned.GetSpans(0, spanned.Length(), Java.Lang.Class.FromType(typeof(RelativeSizeSpan)))
+                            .OfType<RelativeSizeSpan>().FirstOrDefault(x => x.SizeChange != 1f && spanned.GetSpanStart(x) == 0 && spanned.GetSpanEnd(x) == spanned.Length()) is { } size)
+                    {
+                        parts.Add($"size x{size.SizeChange:0.##}");
+                    }
                     break;
                 case TextView text when view is EditText && !string.IsNullOrEmpty(text.Hint):
                     parts.Add("hint " + Quote(text.Hint));
@@ -255,7 +267,7 @@ namespace MySites.Stubs.Device
             }
         }
 
-        /// <summary>Toasts, notifications posted or replaced, alarms set, intents to other apps and crashes since the last print.</summary>
+        /// <summary>Toasts, notifications posted or replaced, alarms set or cancelled, intents to other apps and crashes since the last print.</summary>
         private void AppendNews(StringBuilder sb)
         {
             lock (Phone.Toasts)
@@ -275,10 +287,15 @@ namespace MySites.Stubs.Device
             }
             lock (Phone.Alarms)
             {
+                foreach (var gone in _alarms.Where(a => !Phone.Alarms.Any(b => b.Operation == a.Operation)))
+                {
+                    sb.AppendLine($"alarm cancelled: {gone.Operation.Intent}");
+                }
                 foreach (var alarm in Phone.Alarms.Where(_seen.Add))
                 {
                     sb.AppendLine($"alarm every {alarm.IntervalMillis / 60000.0:0.##} min: {alarm.Operation.Intent}");
                 }
+                _alarms = Phone.Alarms.ToList();
             }
             foreach (var intent in Phone.StartedIntents.Skip(_intents))
             {
