@@ -158,7 +158,7 @@ namespace MySites.Android.ViewModels
 
 			using (var db = new Database())
 			{
-				_lastKnownPostIdsDictionary = await db.GetForumLastCommentIdsAsync(new SiteEntity { Id = _forumFeed.SiteId });
+				_lastKnownPostIdsDictionary = await db.GetForumLastCommentIdsAsync(new SiteEntity { Id = _forumFeed.SiteId }) ?? new Dictionary<string, int>();
 			}
 
 			await LoadMoreItemsAsync();
