@@ -296,11 +296,16 @@ namespace MySites.Android.ViewModels
 					IsLoading = false;
 					HasTopics = true;
 
-					Application.SynchronizationContext.Post(_ =>
+					// An empty page changes nothing; telling the list would lay it out again and
+					// its scroll callback would ask for the next page over and over.
+					if (addedTopics > 0)
 					{
-						_itemsChangedCallback();
-						_markAllAsReadCommand.RaiseCanExecuteChanged();
-					}, null);
+						Application.SynchronizationContext.Post(_ =>
+						{
+							_itemsChangedCallback();
+							_markAllAsReadCommand.RaiseCanExecuteChanged();
+						}, null);
+					}
 
 					return addedTopics;
 				}

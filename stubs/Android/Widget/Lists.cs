@@ -228,7 +228,10 @@ namespace Android.Widget
         internal bool RemoveFooter(View view)
         {
             var removed = _footers.Remove(view);
-            RequestLayout();
+            if (removed)
+            {
+                RequestLayout();
+            }
             return removed;
         }
 
