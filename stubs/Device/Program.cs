@@ -4,6 +4,7 @@
 // (ScreenPrinter). Each printed block ends with an empty line. The commands are listed in
 // README.md; ids are the names in the app's Resource.Id ("list" is @android:id/list).
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -216,7 +217,7 @@ namespace MySites.Stubs.Device
         {
             if (args.Length < 1 || args.Length > 3)
             {
-                throw new CommandException("usage: tap <id> | tap <listId> <position> [<id>] | tap tab <n>");
+                throw new CommandException("usage: tap <id> [<n>] | tap <listId> <position> [<id>] | tap tab <n>");
             }
             UiThread.Run(() =>
             {
@@ -245,6 +246,11 @@ namespace MySites.Stubs.Device
                         throw new CommandException("tap " + args[0] + " <position> taps a row");
                     }
                     view.PerformClick();
+                    return;
+                }
+                if (args.Length == 2 && !(Find(args[0]) is AbsListView))
+                {
+                    (Shown(args[0]).ElementAtOrDefault(Number(args[1])) ?? throw new CommandException($"no {args[0]} {args[1]} is shown")).PerformClick();
                     return;
                 }
                 var list = FindList(args[0]);
@@ -383,13 +389,15 @@ namespace MySites.Stubs.Device
         /// lies on top: the open dialog's view above the activity, a later drawn view above an
         /// earlier one.
         /// </summary>
-        private static View Find(string name)
+        private static View Find(string name) => Shown(name).LastOrDefault() ?? throw new CommandException("no " + name + " is shown");
+
+        /// <summary>The shown views with the id, in drawing order (the open dialog's last).</summary>
+        private static IEnumerable<View> Shown(string name)
         {
             var id = IdOf(name);
             var root = Phone.Foreground ? Phone.CurrentActivity?.Window.DecorView : null;
             return new[] { root, (Phone.Dialog as AlertDialog)?.CustomView }.Where(r => r != null)
-                       .SelectMany(ScreenPrinter.ShownViews).LastOrDefault(v => v.Id == id)
-                   ?? throw new CommandException("no " + name + " is shown");
+                .SelectMany(ScreenPrinter.ShownViews).Where(v => v.Id == id);
         }
 
         private static AbsListView FindList(string name) => Find(name) as AbsListView ?? throw new CommandException(name + " is not a list");

@@ -173,6 +173,7 @@ namespace MySites.Stubs.Device
                     break;
                 case TextView text when text.Text.Length > 0:
                     parts.Add(Quote(text.Text));
+                    parts.Add(text.TextColor.ToArgb() != global::Android.Graphics.Color.Black.ToArgb() ? "color=" + text.TextColor : "");
                     break;
                 case TextView text when view is EditText && !string.IsNullOrEmpty(text.Hint):
                     parts.Add("hint " + Quote(text.Hint));
