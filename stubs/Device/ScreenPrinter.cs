@@ -9,10 +9,13 @@ using System.Linq;
 using System.Text;
 using Android.App;
 using Android.Content;
+using Android.Graphics.Drawables;
 using Android.Host;
 using Android.Preferences;
 using Android.Support.V4.Widget;
 using Android.Support.V7.App;
+using Android.Text;
+using Android.Text.Style;
 using Android.Views;
 using Android.Webkit;
 using Android.Widget;
@@ -205,6 +208,10 @@ namespace MySites.Stubs.Device
                     parts.Add("refreshing");
                     break;
             }
+            if (view is TextView { TextFormatted: ISpanned spanned } shown && shown.Text.Length > 0)
+            {
+                parts.AddRange(Spans(spanned, shown.MovementMethod != null));
+            }
             if (view is AutoCompleteTextView auto && auto.Suggestions.Any())
             {
                 parts.Add("suggestions " + string.Join(" | ", auto.Suggestions.Select(Quote)));
@@ -215,6 +222,17 @@ namespace MySites.Stubs.Device
             }
             var result = string.Join(" ", parts.Where(p => p.Length > 0));
             return result.Length > 0 ? " " + result : "";
+        }
+
+        /// <summary>What a spanned text shows beyond its characters, in text order: its loaded images, and its links where they can be tapped.</summary>
+        private static IEnumerable<string> Spans(ISpanned text, bool linksTappable)
+        {
+            return text.GetSpans(0, text.Length(), Java.Lang.Class.FromType(typeof(object))).OrderBy(text.GetSpanStart).Select(span => span switch
+            {
+                DynamicDrawableSpan { Drawable: BitmapDrawable { Bitmap: { } bitmap } } => $"image={bitmap.Width}x{bitmap.Height}",
+                URLSpan link when linksTappable => "link " + Quote(link.URL),
+                _ => ""
+            });
         }
 
         private static void AppendDialog(StringBuilder sb, Dialog dialog)

@@ -71,6 +71,7 @@ namespace MySites.Stubs.Web
         private readonly VkApi _vkApi;
         private readonly SignInService _signIn;
         private readonly PrivateMessagesApi _privateMessages;
+        private readonly OembedApi _oembed;
 
         public Router(string root)
         {
@@ -78,6 +79,7 @@ namespace MySites.Stubs.Web
             _vkApi = new VkApi(Path.Combine(root, "data", VkApi.Host));
             _signIn = new SignInService();
             _privateMessages = new PrivateMessagesApi(_signIn);
+            _oembed = new OembedApi(Path.Combine(root, "sites", OembedApi.Host));
         }
 
         public bool Knows(string host)
@@ -97,6 +99,11 @@ namespace MySites.Stubs.Web
                 return request.Path.StartsWith(PrivateMessagesApi.PathPrefix)
                     ? _privateMessages.Handle(request)
                     : _signIn.Handle(request);
+            }
+
+            if (request.Host == OembedApi.Host && request.Path == OembedApi.PathName)
+            {
+                return _oembed.Handle(request);
             }
 
             return _sites.Serves(request.Host)
