@@ -120,7 +120,7 @@ namespace MySites.Tests
             using var phone = DeviceSession.Start(Sites(News));
             phone.Send("tap list 0");
 
-            Assert.Contains("[1] rssItemTitle \"The garden opens\" | rssItemIsInFavorites", phone.Send("swipe list 1 right"));
+            Until(phone, "swipe list 1 right", "[1] rssItemTitle \"The garden opens\" | rssItemIsInFavorites");
             phone.Send("tap list 0");
             var added = phone.Send("tap item_favorite_state");
             Assert.Contains("item_favorite_state ImageButton image=ic_small_favorited", added);
