@@ -82,7 +82,7 @@ namespace MySites.Core.Rss
                 feed.Items.Add(new RssFeedItem
                 {
                     Title = title,
-                    Description = Text(entry.Element(AtomNs + "summary")) ?? string.Empty,
+                    Description = Text(entry.Element(AtomNs + "summary")) ?? Text(entry.Element(AtomNs + "content")) ?? string.Empty,
                     Content = Text(entry.Element(AtomNs + "content")),
                     ItemContentUrl = link,
                     PubDateTime = ParseDate((string)entry.Element(AtomNs + "published") ?? (string)entry.Element(AtomNs + "updated")),
