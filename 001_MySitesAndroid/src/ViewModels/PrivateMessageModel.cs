@@ -246,7 +246,7 @@ namespace MySites.Android.ViewModels
                 };
 
                 // The subject gets a reply counter: "Re[2]: Hi" becomes "Re[3]: Hi", "Re: Hi"
-                // becomes "Re[1]: Hi", and "Hi" becomes "Re: Hi".
+                // (the first reply) becomes "Re[2]: Hi", and "Hi" becomes "Re: Hi".
                 var subjectRegex = new Regex(@"^Re\[(?<reply>\d+)\]:\s+(?<subj>.+)")
                     .Match(Message.Subject);
                 if (subjectRegex.Success)
@@ -257,7 +257,7 @@ namespace MySites.Android.ViewModels
                 }
                 else if (Message.Subject.StartsWith("Re:"))
                 {
-                    newMessage.Subject = "Re[1]:" + Message.Subject.Substring(3);
+                    newMessage.Subject = "Re[2]:" + Message.Subject.Substring(3);
                 }
                 else
                 {
