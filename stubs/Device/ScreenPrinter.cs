@@ -9,12 +9,13 @@ using System.Linq;
 using System.Text;
 using Android.App;
 using Android.Content;
+using Android.Graphics.Drawables;
 using Android.Host;
 using Android.Preferences;
 using Android.Support.V4.Widget;
+using Android.Support.V7.App;
 using Android.Text;
 using Android.Text.Style;
-using Android.Support.V7.App;
 using Android.Views;
 using Android.Webkit;
 using Android.Widget;
@@ -179,12 +180,7 @@ namespace MySites.Stubs.Device
                     break;
                 case TextView text when text.Text.Length > 0:
                     parts.Add(Quote(text.Text));
-                    // A size span over the whole text shows as its factor, e.g. "size x1.25".
-                    if (text.TextFormatted is ISpanned spanned && spanned.GetSpans(0, spanned.Length(), Java.Lang.Class.FromType(typeof(RelativeSizeSpan)))
-                            .OfType<RelativeSizeSpan>().FirstOrDefault(x => x.SizeChange != 1f && spanned.GetSpanStart(x) == 0 && spanned.GetSpanEnd(x) == spanned.Length()) is { } size)
-                    {
-                        parts.Add($"size x{size.SizeChange:0.##}");
-                    }
+                    parts.Add(text.TextColor.ToArgb() != global::Android.Graphics.Color.Black.ToArgb() ? "color=" + text.TextColor : "");
                     break;
                 case TextView text when view is EditText && !string.IsNullOrEmpty(text.Hint):
                     parts.Add("hint " + Quote(text.Hint));
@@ -217,6 +213,10 @@ namespace MySites.Stubs.Device
                     parts.Add("refreshing");
                     break;
             }
+            if (view is TextView { TextFormatted: ISpanned spanned } shown && shown.Text.Length > 0)
+            {
+                parts.AddRange(Spans(spanned, shown.MovementMethod != null));
+            }
             if (view is AutoCompleteTextView auto && auto.Suggestions.Any())
             {
                 parts.Add("suggestions " + string.Join(" | ", auto.Suggestions.Select(Quote)));
@@ -227,6 +227,18 @@ namespace MySites.Stubs.Device
             }
             var result = string.Join(" ", parts.Where(p => p.Length > 0));
             return result.Length > 0 ? " " + result : "";
+        }
+
+        /// <summary>What a spanned text shows beyond its characters, in text order: its loaded images, its links where they can be tapped, and a size change of the whole text.</summary>
+        private static IEnumerable<string> Spans(ISpanned text, bool linksTappable)
+        {
+            return text.GetSpans(0, text.Length(), Java.Lang.Class.FromType(typeof(object))).OrderBy(text.GetSpanStart).Select(span => span switch
+            {
+                DynamicDrawableSpan { Drawable: BitmapDrawable { Bitmap: { } bitmap } } => $"image={bitmap.Width}x{bitmap.Height}",
+                URLSpan link when linksTappable => "link " + Quote(link.URL),
+                RelativeSizeSpan size when size.SizeChange != 1f && text.GetSpanStart(size) == 0 && text.GetSpanEnd(size) == text.Length() => $"size x{size.SizeChange:0.##}",
+                _ => ""
+            });
         }
 
         private static void AppendDialog(StringBuilder sb, Dialog dialog)
