@@ -185,6 +185,9 @@ namespace MySites.Android.Views
 
             SupportFragmentManager.PopBackStackImmediate();
 
+            // The tab follows the page, so that its tab can bring the previous page back.
+            SupportActionBar.SetSelectedNavigationItem( pageSelectedEventArgs.Position );
+
             // Positions follow the order set in OnCreate.
             switch( pageSelectedEventArgs.Position )
             {
