@@ -223,6 +223,9 @@ namespace Android.Graphics.Drawables
     {
         public Rect Bounds { get; private set; } = new Rect(0, 0, 0, 0);
 
+        /// <summary>The drawable resource it was loaded from (Resources.GetDrawable), else 0.</summary>
+        public int ResourceId { get; internal set; }
+
         public virtual int IntrinsicWidth => -1;
 
         public virtual int IntrinsicHeight => -1;

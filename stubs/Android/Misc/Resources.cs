@@ -44,7 +44,7 @@ namespace Android.Content.Res
 
         public float GetDimension(int id) => AppResources.GetDimension(id, DisplayMetrics.Density);
 
-        public Drawable GetDrawable(int id) => new BitmapDrawable(this, Android.Graphics.BitmapFactory.DecodeResource(this, id));
+        public Drawable GetDrawable(int id) => new BitmapDrawable(this, Android.Graphics.BitmapFactory.DecodeResource(this, id)) { ResourceId = id };
 
         public string GetResourceName(int id)
         {

@@ -221,7 +221,7 @@ namespace Android.Widget
 
         public void SetImageDrawable(Drawable drawable)
         {
-            ImageResource = 0;
+            ImageResource = drawable?.ResourceId ?? 0;
             ImageBitmap = (drawable as BitmapDrawable)?.Bitmap;
             Drawable = drawable;
         }
