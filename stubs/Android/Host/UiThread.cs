@@ -88,7 +88,7 @@ namespace Android.Host
 
         /// <summary>
         /// Counts work the app awaits outside the queue (async void methods on this context,
-        /// page loads): the app is not idle while any is open.
+        /// page loads, web requests): the app is not idle while any is open.
         /// </summary>
         public static void BeginWork()
         {
@@ -106,9 +106,9 @@ namespace Android.Host
         }
 
         /// <summary>
-        /// Waits until nothing is queued or running, no counted work is open (or the open work waits
-        /// for the user: a dialog other than a progress dialog is shown), and this has held for a
-        /// short settle time. Returns false when the timeout passes first.
+        /// Waits until nothing is queued or running, no progress dialog is on top, no counted work is
+        /// open (or the open work waits for the user: a dialog other than a progress dialog is shown),
+        /// and this has held for a short settle time. Returns false when the timeout passes first.
         /// </summary>
         public static bool WaitIdle(TimeSpan timeout)
         {
@@ -119,7 +119,7 @@ namespace Android.Host
                 while (true)
                 {
                     var now = Stopwatch.GetTimestamp();
-                    var quiet = Queue.Count == 0 && !_running &&
+                    var quiet = Queue.Count == 0 && !_running && !(Phone.Dialog is global::Android.App.ProgressDialog) &&
                                 (Volatile.Read(ref _operations) <= 0 || Phone.AwaitsUser);
                     var quietFor = TimeSpan.FromSeconds((double)(now - _lastBusy) / Stopwatch.Frequency);
                     if (quiet && quietFor >= settle)
@@ -144,6 +144,14 @@ namespace Android.Host
             }
             _thread = new Thread(Loop) { IsBackground = true, Name = "main" };
             _thread.Start();
+            // A web request of the app in flight is open work too (HttpClient reports each one).
+            ActivitySource.AddActivityListener(new ActivityListener
+            {
+                ShouldListenTo = source => source.Name == "System.Net.Http",
+                Sample = (ref ActivityCreationOptions<ActivityContext> _) => ActivitySamplingResult.PropagationData,
+                ActivityStarted = _ => BeginWork(),
+                ActivityStopped = _ => EndWork(),
+            });
         }
 
         private static void Loop()
