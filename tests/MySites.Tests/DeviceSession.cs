@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Text;
@@ -15,13 +16,20 @@ namespace MySites.Tests
     {
         private static readonly TimeSpan ReadTimeout = TimeSpan.FromSeconds(90);
 
-        private readonly Process _process;
         private readonly StringBuilder _errors = new StringBuilder();
+        private readonly IDictionary<string, string> _environment;
+        private Process _process;
 
-        private DeviceSession(Action<string> prepare)
+        private DeviceSession(Action<string> prepare, IDictionary<string, string> environment)
         {
             Directory.CreateDirectory(DataFolder);
             prepare?.Invoke(DataFolder);
+            _environment = environment ?? new Dictionary<string, string>();
+            StartDevice();
+        }
+
+        private void StartDevice()
+        {
             var start = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet")
             {
                 RedirectStandardInput = true,
@@ -31,6 +39,10 @@ namespace MySites.Tests
             };
             start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Device.dll"));
             start.Environment["MYSITES_DATA"] = DataFolder;
+            foreach (var variable in _environment)
+            {
+                start.Environment[variable.Key] = variable.Value;
+            }
             _process = Process.Start(start);
             _process.ErrorDataReceived += (_, e) =>
             {
@@ -40,6 +52,7 @@ namespace MySites.Tests
                 }
             };
             _process.BeginErrorReadLine();
+            Launch = ReadBlock();
         }
 
         /// <summary>The app's data folder (shared_prefs/, databases/, cache/, files/), removed at the end.</summary>
@@ -48,12 +61,20 @@ namespace MySites.Tests
         /// <summary>What the Device printed while the app started: the launcher activity as created, then the idle screen.</summary>
         public string Launch { get; private set; }
 
-        /// <summary>Starts the phone; prepare may put files into the data folder first.</summary>
-        public static DeviceSession Start(Action<string> prepare = null)
+        /// <summary>
+        /// Starts the phone; prepare may put files into the data folder first; environment sets
+        /// variables of the Device's process over this run's (e.g. a proxy of its own).
+        /// </summary>
+        public static DeviceSession Start(Action<string> prepare = null, IDictionary<string, string> environment = null)
         {
-            var session = new DeviceSession(prepare);
-            session.Launch = session.ReadBlock();
-            return session;
+            return new DeviceSession(prepare, environment);
+        }
+
+        /// <summary>Quits the app and starts it again on the same data folder (Launch is the new start).</summary>
+        public void Restart()
+        {
+            Quit();
+            StartDevice();
         }
 
         public string Send(string command)
@@ -85,6 +106,12 @@ namespace MySites.Tests
 
         public void Dispose()
         {
+            Quit();
+            Directory.Delete(DataFolder, true);
+        }
+
+        private void Quit()
+        {
             if (!_process.HasExited)
             {
                 _process.StandardInput.WriteLine("quit");
@@ -94,7 +121,6 @@ namespace MySites.Tests
                 }
             }
             _process.Dispose();
-            Directory.Delete(DataFolder, true);
         }
     }
 }
