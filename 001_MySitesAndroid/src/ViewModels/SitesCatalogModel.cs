@@ -232,7 +232,7 @@ namespace MySites.Android.ViewModels
         {
             var currentCatalogLanguage = this._defaultCatalogLang;
             this._defaultCatalogLang = this._catalogLanguages.FirstOrDefault(x => x.NativeName.ToLower() == selectedValue);
-            if (this._defaultCatalogLang == null || currentCatalogLanguage.NativeName == selectedValue)
+            if (this._defaultCatalogLang == null || currentCatalogLanguage.NativeName.ToLower() == selectedValue)
             {
                 this._defaultCatalogLang = currentCatalogLanguage;
                 return;
