@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using Xunit;
 
 namespace MySites.Tests
@@ -27,8 +26,7 @@ namespace MySites.Tests
         [Fact]
         public void UnreachableCatalogueShowsTheEmptyCatalogueText()
         {
-            var noWeb = new Dictionary<string, string> { ["http_proxy"] = "http://127.0.0.1:1", ["https_proxy"] = "http://127.0.0.1:1" };
-            using var phone = DeviceSession.Start(environment: noWeb);
+            using var phone = DeviceSession.Start(null, ("http_proxy", "http://127.0.0.1:1"));
             phone.Send("button negative");
 
             var page = phone.Send("tap catalog_btn");

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Text;
@@ -17,14 +16,14 @@ namespace MySites.Tests
         private static readonly TimeSpan ReadTimeout = TimeSpan.FromSeconds(90);
 
         private readonly StringBuilder _errors = new StringBuilder();
-        private readonly IDictionary<string, string> _environment;
+        private readonly (string Name, string Value)[] _environment;
         private Process _process;
 
-        private DeviceSession(Action<string> prepare, IDictionary<string, string> environment)
+        private DeviceSession(Action<string> prepare, (string Name, string Value)[] environment)
         {
             Directory.CreateDirectory(DataFolder);
             prepare?.Invoke(DataFolder);
-            _environment = environment ?? new Dictionary<string, string>();
+            _environment = environment;
             StartDevice();
         }
 
@@ -39,9 +38,9 @@ namespace MySites.Tests
             };
             start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Device.dll"));
             start.Environment["MYSITES_DATA"] = DataFolder;
-            foreach (var variable in _environment)
+            foreach (var (name, value) in _environment)
             {
-                start.Environment[variable.Key] = variable.Value;
+                start.Environment[name] = value;
             }
             _process = Process.Start(start);
             _process.ErrorDataReceived += (_, e) =>
@@ -62,10 +61,10 @@ namespace MySites.Tests
         public string Launch { get; private set; }
 
         /// <summary>
-        /// Starts the phone; prepare may put files into the data folder first; environment sets
-        /// variables of the Device's process over this run's (e.g. a proxy of its own).
+        /// Starts the phone; prepare may put files into the data folder first, and environment
+        /// overrides variables for this phone alone (e.g. its proxy).
         /// </summary>
-        public static DeviceSession Start(Action<string> prepare = null, IDictionary<string, string> environment = null)
+        public static DeviceSession Start(Action<string> prepare = null, params (string Name, string Value)[] environment)
         {
             return new DeviceSession(prepare, environment);
         }
