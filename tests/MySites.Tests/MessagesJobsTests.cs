@@ -103,9 +103,9 @@ namespace MySites.Tests
                 Assert.Contains("tabs: [Received] | Sent", stored);
                 Assert.Contains("list ListView 0 rows", stored);
                 Assert.Contains("[0] dialogIdTextView \"Meeting on Friday\" | userNameTextView \"From boris\"", received);
-                Assert.Contains("[1] dialogIdTextView \"Welcome\" | userNameTextView \"From anna\"", received);
+                Assert.Contains("[1] dialogIdTextView \"Welcome\" color=#FF8C8C8C | userNameTextView \"From anna\"", received);
                 Assert.Contains("list ListView 2 rows", sent);
-                Assert.Contains("[0] dialogIdTextView \"Photos\" | userNameTextView \"To anna\"", sent);
+                Assert.Contains("[0] dialogIdTextView \"Photos\" color=#FF8C8C8C | userNameTextView \"To anna\"", sent);
                 Assert.Contains("[1] dialogIdTextView \"Re: Welcome\"", sent);
             }
         }
@@ -228,7 +228,7 @@ namespace MySites.Tests
                 Assert.Contains("newPrivateMessageView_recepientEdit AutoCompleteTextView \"b\" suggestions \"boris\"", suggested);
                 Assert.Contains("newPrivateMessageView_sendButton ImageButton disabled", noText);
                 Assert.DoesNotContain("disabled", filled);
-                Assert.Contains("[0] dialogIdTextView \"Plans\" | userNameTextView \"To boris\"", sentTab);
+                Assert.Contains("[0] dialogIdTextView \"Plans\" color=#FF8C8C8C | userNameTextView \"To boris\"", sentTab);
             }
         }
     }
