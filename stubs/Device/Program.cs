@@ -10,6 +10,7 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using Android.App;
 using Android.Content;
+using Android.Net;
 using Android.Host;
 using Android.OS;
 using Android.Preferences;
@@ -34,6 +35,12 @@ namespace MySites.Stubs.Device
             var echo = Console.IsInputRedirected;
             try
             {
+                // MYSITES_NETWORK: the phone's network from the start, wifi (default), mobile or none.
+                var network = Environment.GetEnvironmentVariable("MYSITES_NETWORK");
+                if (!string.IsNullOrEmpty(network))
+                {
+                    Phone.Network = network == "none" ? null : Enum.Parse<ConnectivityType>(network, true);
+                }
                 Phone.Start(typeof(MySites.Android.Resource).Assembly);
                 // The launch runs after Start's own UI work: once this returns the launcher activity is created.
                 UiThread.Run(() => { });

@@ -18,7 +18,7 @@ namespace MySites.Tests
         private readonly Process _process;
         private readonly StringBuilder _errors = new StringBuilder();
 
-        private DeviceSession(Action<string> prepare)
+        private DeviceSession(Action<string> prepare, string network)
         {
             Directory.CreateDirectory(DataFolder);
             prepare?.Invoke(DataFolder);
@@ -31,6 +31,7 @@ namespace MySites.Tests
             };
             start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Device.dll"));
             start.Environment["MYSITES_DATA"] = DataFolder;
+            start.Environment["MYSITES_NETWORK"] = network ?? "wifi";
             _process = Process.Start(start);
             _process.ErrorDataReceived += (_, e) =>
             {
@@ -48,10 +49,10 @@ namespace MySites.Tests
         /// <summary>What the Device printed while the app started: the launcher activity as created, then the idle screen.</summary>
         public string Launch { get; private set; }
 
-        /// <summary>Starts the phone; prepare may put files into the data folder first.</summary>
-        public static DeviceSession Start(Action<string> prepare = null)
+        /// <summary>Starts the phone; prepare may put files into the data folder first; network: wifi (default), mobile or none.</summary>
+        public static DeviceSession Start(Action<string> prepare = null, string network = null)
         {
-            var session = new DeviceSession(prepare);
+            var session = new DeviceSession(prepare, network);
             session.Launch = session.ReadBlock();
             return session;
         }
