@@ -15,13 +15,20 @@ namespace MySites.Tests
     {
         private static readonly TimeSpan ReadTimeout = TimeSpan.FromSeconds(90);
 
-        private readonly Process _process;
         private readonly StringBuilder _errors = new StringBuilder();
+        private readonly (string Name, string Value)[] _environment;
+        private Process _process;
 
         private DeviceSession(Action<string> prepare, (string Name, string Value)[] environment)
         {
             Directory.CreateDirectory(DataFolder);
             prepare?.Invoke(DataFolder);
+            _environment = environment;
+            StartDevice();
+        }
+
+        private void StartDevice()
+        {
             var start = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet")
             {
                 RedirectStandardInput = true,
@@ -31,7 +38,7 @@ namespace MySites.Tests
             };
             start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Device.dll"));
             start.Environment["MYSITES_DATA"] = DataFolder;
-            foreach (var (name, value) in environment)
+            foreach (var (name, value) in _environment)
             {
                 start.Environment[name] = value;
             }
@@ -44,6 +51,7 @@ namespace MySites.Tests
                 }
             };
             _process.BeginErrorReadLine();
+            Launch = ReadBlock();
         }
 
         /// <summary>The app's data folder (shared_prefs/, databases/, cache/, files/), removed at the end.</summary>
@@ -58,9 +66,14 @@ namespace MySites.Tests
         /// </summary>
         public static DeviceSession Start(Action<string> prepare = null, params (string Name, string Value)[] environment)
         {
-            var session = new DeviceSession(prepare, environment);
-            session.Launch = session.ReadBlock();
-            return session;
+            return new DeviceSession(prepare, environment);
+        }
+
+        /// <summary>Quits the app and starts it again on the same data folder (Launch is the new start).</summary>
+        public void Restart()
+        {
+            Quit();
+            StartDevice();
         }
 
         public string Send(string command)
@@ -92,6 +105,12 @@ namespace MySites.Tests
 
         public void Dispose()
         {
+            Quit();
+            Directory.Delete(DataFolder, true);
+        }
+
+        private void Quit()
+        {
             if (!_process.HasExited)
             {
                 _process.StandardInput.WriteLine("quit");
@@ -101,7 +120,6 @@ namespace MySites.Tests
                 }
             }
             _process.Dispose();
-            Directory.Delete(DataFolder, true);
         }
     }
 }
