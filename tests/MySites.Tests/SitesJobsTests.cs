@@ -94,31 +94,23 @@ namespace MySites.Tests
             return launch.Substring(launch.LastIndexOf("== ", StringComparison.Ordinal));
         }
 
-        // J1: a cold start creates the database and the settings; a tap on a sync notification takes
-        // the warm path to the main screen; a second start keeps what the first stored.
+        // J1: a cold start creates the database and the settings, then the main screen; a second
+        // start on the same data folder finds what the first stored. (The start from a sync
+        // notification is BackgroundJobsTests.AlarmInTheBackgroundDownloadsAndNotifies.)
         [Fact]
-        public void StartCreatesTheDataAndReachesTheMainScreenAlsoFromANotification()
+        public void StartCreatesTheDataThatASecondStartFinds()
         {
-            var publish = FeedHost(out var host);
-            publish(1);
             using var phone = DeviceSession.Start();
             Assert.StartsWith("== MainActivity", IdleScreen(phone.Launch));
             Assert.True(File.Exists(Path.Combine(phone.DataFolder, "databases", "mysites.db")));
             Assert.Contains("\"app_language\">en<", File.ReadAllText(Path.Combine(phone.DataFolder, "shared_prefs", "mysites.android_preferences.xml")));
-
-            phone.Send("type newSiteUrl " + host + "/feed.xml");
+            phone.Send("type newSiteUrl news.example/rss.xml");
             phone.Send("button positive");
-            phone.Send("tap settingsNotifyOnNewEntries");
-            phone.Send("menu savePageStateToDbMenuItem");
-            phone.Send("home");
-            publish(2);
-            Assert.Contains("notification 0: \"New stories available\"", phone.Send("alarm"));
-            var main = phone.Send("notification 0");
-            Assert.StartsWith("== MainActivity", main.Split('\n')[1]);
-            Assert.Contains("siteDisplayName \"Own feed\" | newItemsCount \"2\"", main);
+            phone.Send("back");
 
             using var again = StartAgain(phone);
-            Assert.Contains("siteDisplayName \"Own feed\" | newItemsCount \"2\"", IdleScreen(again.Launch));
+            Assert.Contains("[0] siteFavicon image=32x32 | siteDisplayName \"Example News\" | newItemsCount \"3\"", IdleScreen(again.Launch));
+            Assert.Contains("\"activations_count\" value=\"2\"", File.ReadAllText(Path.Combine(again.DataFolder, "shared_prefs", "apprating.xml")));
         }
 
         // J2: an old database is migrated at start on Wi-Fi; off Wi-Fi the app asks first, and
@@ -344,8 +336,8 @@ namespace MySites.Tests
             Assert.Contains("siteDisplayName \"news.example\"", phone.Send("menu savePageStateToDbMenuItem"));
         }
 
-        // J37: the settings open from the sites list and from a feed; "show only new" filters the open
-        // feed's entries and the text size reaches the favourites.
+        // J37: the settings open from the sites list and from a feed; the text size reaches the
+        // favourites. ("Show only new" and the entries list: ReadingJobsTests.)
         [Fact]
         public void AppSettingsReachTheirConsumers()
         {
@@ -353,18 +345,15 @@ namespace MySites.Tests
             phone.Send("type newSiteUrl news.example/rss.xml");
             phone.Send("button positive");
             phone.Send("back");
-            Assert.Contains("list ListView 3 rows", phone.Send("tap list 0"));
+            Assert.Contains("story_font_size ListPreference \"Text size\" = \"normal\"", phone.Send("menu appsettings"));
+            phone.Send("back");
+            phone.Send("tap list 0");
             phone.Send("tap list 0");
             phone.Send("tap item_favorite_state");
             phone.Send("back");
             Assert.Contains("== AppSettingsView", phone.Send("menu action_settings_app"));
-            phone.Send("tap show_only_new_items");
-            phone.Send("tap show_only_new_items");
-            Assert.Contains("list ListView 2 rows", phone.Send("back"));
-
-            phone.Send("back");
-            Assert.Contains("story_font_size ListPreference \"Text size\" = \"normal\"", phone.Send("menu appsettings"));
             phone.Send("type story_font_size large");
+            phone.Send("back");
             phone.Send("back");
             Assert.Contains("Title \"Spring is here\" size x1.25", phone.Send("tap favorites_btn"));
         }
