@@ -113,7 +113,14 @@ namespace MySites.Tests
         {
             if (!_process.HasExited)
             {
-                _process.StandardInput.WriteLine("quit");
+                try
+                {
+                    _process.StandardInput.WriteLine("quit");
+                }
+                catch (IOException)
+                {
+                    // The app ended its own process meanwhile.
+                }
                 if (!_process.WaitForExit(5000))
                 {
                     _process.Kill();
