@@ -88,7 +88,7 @@ namespace MySites.Android.Views
 			if (_gettingToken)
 				return;
 
-			if (url.StartsWith("http://apps.mellalix.net/auth/mysites"))
+			if (url.StartsWith("http://apps.ucoz.net/auth/mysites"))
 			{
 				_gettingToken = true;
 

@@ -19,7 +19,7 @@ namespace MySites.Core.Api
     {
         private const string ConsumerKey = "YOUR_CONSUMER_KEY";
         private const string ConsumerSecretKey = "YOUR_CONSUMER_SECRET";
-        private const string Callback = "http%3A%2F%2Fapps.mellalix.net%2Fauth%2Fmysites";
+        private const string Callback = "http%3A%2F%2Fapps.ucoz.net%2Fauth%2Fmysites";
 
         private static volatile object _lockObject = new object();
         private RequestTokenResult _requestTokenResult;
