@@ -171,7 +171,10 @@ namespace Android.Content
             }
             lock (Instances)
             {
-                root.Save(_path);
+                // Written beside the file, then put in its place, so a process ended meanwhile
+                // leaves the old file or the whole new one.
+                root.Save(_path + ".new");
+                File.Move(_path + ".new", _path, true);
             }
             if (changed.Count == 0)
             {
