@@ -250,9 +250,9 @@ namespace MySites.Core
                     {
                         try
                         {
-                            // Items with blank GUIDs are left out. Duplicate GUIDs make
-                            // ToDictionary throw, which is caught below and leaves the map empty.
-                            downloadedGuidsWithDates = foundFeed.Items.Where(x => !string.IsNullOrWhiteSpace(x.Guid)).ToDictionary(x => x.Guid, x => x.PubDateTime);
+                            // Items with blank GUIDs are left out, and only the first item per GUID
+                            // is kept, so ToDictionary never sees a duplicate key.
+                            downloadedGuidsWithDates = foundFeed.Items.Where(x => !string.IsNullOrWhiteSpace(x.Guid)).DistinctBy(x => x.Guid).ToDictionary(x => x.Guid, x => x.PubDateTime);
 
                             // GUIDs already stored keep their stored date.
                             foreach (var itemsGuidsWithDate in itemsGuidsWithDates.Where(itemsGuidsWithDate => downloadedGuidsWithDates.ContainsKey(itemsGuidsWithDate.Guid)))
@@ -278,7 +278,7 @@ namespace MySites.Core
                                 }
                             }
                         }
-                        catch (ArgumentException) // Two or more items have the same GUID
+                        catch (ArgumentException)
                         {
                         }
                     }

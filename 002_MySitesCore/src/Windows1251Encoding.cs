@@ -22,7 +22,7 @@ namespace MySites.Core
 
 
 
-		public int CodePage
+		public override int CodePage
 		{
 			get { return 1251; }
 		}
@@ -39,12 +39,14 @@ namespace MySites.Core
 		private void BuildReverseLookupDictionary()
 		{
 			var chars = _alphabet.ToCharArray();
-			_reverseLookupDictionary = new Dictionary<char, byte>();
+			var reverseLookupDictionary = new Dictionary<char, byte>();
 
 			for (var i = 0; i < chars.Length; i++)
 			{
-				_reverseLookupDictionary.Add(chars[i], (byte)i);
+				reverseLookupDictionary.Add(chars[i], (byte)i);
 			}
+			// Published only once filled, so another thread sees either no map or a whole one.
+			_reverseLookupDictionary = reverseLookupDictionary;
 		}
 
 		public override int GetByteCount(char[] chars, int index, int count)
