@@ -70,13 +70,18 @@ namespace MySites.Tests
             Until(phone, "refresh list", "[0] rssItemTitle \"Entry 12\"");
         }
 
-        // J14: an entry shows its title, date and HTML, with its image downloaded and an embedded
-        // video as its title, thumbnail and link; next and previous go by swipes and buttons, each
-        // hidden (and a swipe doing nothing) at its end.
+        // J14: an entry shows its title, date and HTML, with its links, its image downloaded and an
+        // embedded video (an iframe, or the site builder's player script) as its title, thumbnail and
+        // link; next and previous go by swipes and buttons, each hidden (and a swipe doing nothing) at
+        // its end.
         [Fact]
         public void EntryShowsItsHtmlAndMovesToNextAndPrevious()
         {
-            using var phone = DeviceSession.Start(Sites(Photos));
+            var host = "j14-" + Guid.NewGuid().ToString("N") + ".example";
+            var site = Directory.CreateDirectory(Path.Combine(Environment.GetEnvironmentVariable("WEB_ROOT"), "sites", host)).FullName;
+            File.WriteAllText(Path.Combine(site, "rss.xml"), $"<rss version=\"2.0\"><channel><title>Films</title><link>http://{host}/</link><item><title>Walk</title><link>http://{host}/1</link>" +
+                "<description><![CDATA[<p>Film.</p><script>_uVideoPlayer({'url':'//coub.com/embed/park-walk','size':{'w':640,'h':360}});</script>]]></description></item></channel></rss>");
+            using var phone = DeviceSession.Start(Sites(Photos, $"{{\"HostName\":\"{host}\",\"Feeds\":[{{\"FeedUrl\":\"http://{host}/rss.xml\"}}]}}"));
             phone.Send("tap list 0");
 
             var first = phone.Send("tap list 0");
@@ -84,14 +89,20 @@ namespace MySites.Tests
             Assert.Contains("feedItemPubDate TextView \"March 04, 2024 at 12:00\"", first);
             Assert.Contains("next_item_btn", first);
             Assert.DoesNotContain("prev_item_btn", first);
-            Until(phone, "screen", "webViewContainer TextView \"Tulips in the town garden. See all.\\nTaken on Sunday.\\n \" image=32x32");
+            Until(phone, "screen", "webViewContainer TextView \"Tulips in the town garden. See all.\\nTaken on Sunday.\\n \" link \"http://news.example/2024/garden.html\" image=32x32");
             var last = phone.Send("swipe rootElement left");
             Assert.Contains("feedItemTitle TextView \"Photo of the week: the park\"", last);
             Assert.DoesNotContain("next_item_btn", last);
-            Until(phone, "screen", "\"The park after the snow. More.\\n A walk in the park\\n  \\n\" image=48x32 link \"http://coub.com/view/park-walk\" image=64x36");
+            Until(phone, "screen", "\"The park after the snow. More.\\n A walk in the park\\n  \\n\" link \"http://news.example/2024/spring.html\" image=48x32 link \"http://coub.com/view/park-walk\" image=64x36");
             Assert.Contains("\"Photo of the week: the park\"", phone.Send("swipe rootElement left"));
             Assert.Contains("\"Photo of the week: tulips\"", phone.Send("tap prev_item_btn"));
             Assert.Contains("\"Photo of the week: the park\"", phone.Send("tap next_item_btn"));
+
+            phone.Send("back");
+            phone.Send("back");
+            phone.Send("tap list 1");
+            phone.Send("tap list 0");
+            Until(phone, "screen", "\"Film.\\nA walk in the park\\n  \\n\" link \"http://coub.com/view/park-walk\" image=64x36");
         }
 
         // J15: opening an entry marks it read, its button toggles it back, a left swipe on a row marks

@@ -363,9 +363,9 @@ namespace MySites.Android.Utils.Html
 
 					if (imageDownloadedCallback != null && spansCount <= 10)
 					{
-						// Post does not wait for the UI thread, while the other callbacks in this
-						// method use Send.
-						Application.SynchronizationContext.Post(_ =>
+						// Send waits for the UI thread, so the spans are not changed while it reads
+						// them.
+						Application.SynchronizationContext.Send(_ =>
 							imageDownloadedCallback(spannable)
 						, null);
 					}
@@ -501,8 +501,8 @@ namespace MySites.Android.Utils.Html
 					Java.Lang.Class.FromType(typeof(IParagraphStyle)));
 				for (int i = 0; i < obj.Length; i++)
 				{
-					int where = _spannableStringBuilder.GetSpanStart(i);
-					int end = _spannableStringBuilder.GetSpanEnd(i);
+					int where = _spannableStringBuilder.GetSpanStart(obj[i]);
+					int end = _spannableStringBuilder.GetSpanEnd(obj[i]);
 					if (where >= 0 && end >= 0 && end >= where)
 					{
 						// A paragraph span ending in two newlines is shortened by one, so it stops
@@ -515,11 +515,11 @@ namespace MySites.Android.Utils.Html
 						}
 						if (end == where)
 						{
-							_spannableStringBuilder.RemoveSpan(i);
+							_spannableStringBuilder.RemoveSpan(obj[i]);
 						}
 						else
 						{
-							_spannableStringBuilder.SetSpan(i, where, end, SpanTypes.Paragraph);
+							_spannableStringBuilder.SetSpan(obj[i], where, end, SpanTypes.Paragraph);
 						}
 					}
 				}
@@ -583,19 +583,20 @@ namespace MySites.Android.Utils.Html
 
 			/// <summary>
 			/// An anchor without href writes nothing. When its children produced output, that
-			/// output stands in for the anchor and the method stops there.
+			/// output stands in for the anchor's text and carries its link.
 			/// </summary>
 			void ParseAnchor(HtmlNode anchorNode)
 			{
 				if (anchorNode == null || anchorNode.Attributes["href"] == null) return;
 
+				var childrenStart = -1;
 				if (anchorNode.HasChildNodes)
 				{
 					var length = _spannableStringBuilder.Length();
 					ParseChildNodes(anchorNode.ChildNodes);
 					if (_spannableStringBuilder.Length() > length)
 					{
-						return;
+						childrenStart = length;
 					}
 				}
 
@@ -618,6 +619,12 @@ namespace MySites.Android.Utils.Html
 				}
 
 				if (!Uri.IsWellFormedUriString(href, UriKind.Absolute)) return;
+
+				if (childrenStart >= 0)
+				{
+					_spannableStringBuilder.SetSpan(new URLSpan(href), childrenStart, _spannableStringBuilder.Length(), SpanTypes.ExclusiveExclusive);
+					return;
+				}
 
 				var description = System.Net.WebUtility.HtmlDecode(anchorNode.InnerText);
 				// Empty or whitespace-only link text is replaced by the URL itself, so the link
@@ -920,14 +927,14 @@ namespace MySites.Android.Utils.Html
 			}
 
 			/// <summary>
-			/// The JSON is taken from the first '{' to the first '}', so an object containing
-			/// nested braces is cut short. A parse failure is not caught here.
+			/// The JSON is taken from the first '{' to the last '}', so nested objects stay whole.
+			/// A parse failure is not caught here.
 			/// </summary>
 			void ParseUcozVideo(HtmlNode node)
 			{
 				string innerText = node.InnerText;
 				int begin = innerText.IndexOf('{');
-				int end = innerText.IndexOf('}');
+				int end = innerText.LastIndexOf('}');
 				if (begin != -1 && end != -1)
 				{
 					var obj = Newtonsoft.Json.Linq.JObject.Parse(System.Net.WebUtility.HtmlDecode(innerText.Substring(begin, end - begin + 1)));
