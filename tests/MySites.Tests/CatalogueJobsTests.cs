@@ -5,7 +5,8 @@ namespace MySites.Tests
     /// <summary>The catalogue of sites (J21–J24) as the phone drives it, on apps.catalog.example.</summary>
     public class CatalogueJobsTests
     {
-        // J21: the third page lists the categories of the app's language with their icons; a pull reloads them.
+        // J21: the third page lists the categories of the app's language with their icons; a pull reloads them;
+        // coming back to the page with the list scrolled keeps each row's category.
         [Fact]
         public void CatalogueShowsTheCategoriesOfTheLanguageAndReloadsOnPull()
         {
@@ -20,6 +21,10 @@ namespace MySites.Tests
             var reloaded = phone.Send("refresh swipe_container");
             Assert.DoesNotContain("refreshing", reloaded);
             Assert.Contains("[1] catalogsIcon image=32x32 | catalogsName \"Blogs\"", reloaded);
+
+            phone.Send("scroll list 1");
+            phone.Send("tap tab 0");
+            Assert.Contains("[1] catalogsIcon image=32x32 | catalogsName \"Blogs\"", phone.Send("tap tab 2"));
         }
 
         // J21: with the catalogue host out of reach (a proxy that refuses, for this phone only) the page says so.

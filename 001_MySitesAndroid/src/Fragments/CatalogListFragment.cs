@@ -185,6 +185,14 @@ namespace MySites.Android.Fragments
             _mainActivity.NavigateTo<CatalogCategory>(typeof (Views.SitesCatalogListView), catalogCategory);
         }
 
+        public override void OnDestroyView()
+        {
+            _isLoadingObserver?.Dispose();
+            _selectedCatalogObserver?.Dispose();
+            _hasItemsObserver?.Dispose();
+            base.OnDestroyView();
+        }
+
         private void SetCatalogTextViewTitle()
         {
             var ss = new SpannableString(_catalogStr + " " + _viewModel.SelectedCatalog);
@@ -202,21 +210,22 @@ namespace MySites.Android.Fragments
             get { return _userVisibleHint; }
             set
             {
+                base.UserVisibleHint = value;
                 _userVisibleHint = value;
                 if (value && _listView != null && _listView.Adapter != null)
                 {
                     var adapter = (CatalogCategoriesAdapter)_listView.Adapter;
                     for (int i = 0; i < _viewModel.Items.Count; i++)
                     {
-                        // GetChildAt counts visible children, so index i matches Items[i] only
-                        // while the list is scrolled to the top.
+                        // GetChildAt counts visible children, so child i shows the item at the
+                        // first visible position plus i.
                         var childView = _listView.GetChildAt(i);
                         if (childView != null)
                         {
                             var holder = childView.Tag as CatalogCategoriesAdapter.ViewHolder;
                             if (holder != null)
                             {
-                                var item = _viewModel.Items[i];
+                                var item = _viewModel.Items[_listView.FirstVisiblePosition + i];
                                 adapter.UpdateViewHolder(item, holder);
                             }
                         }
