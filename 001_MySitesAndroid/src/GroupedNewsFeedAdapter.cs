@@ -345,8 +345,9 @@ namespace MySites.Android
             var index = _items.IndexOf(group);
             if (index >= 0)
             {
-                // The child index is the group index minus the first visible position.
-                var child = _listView.GetChildAt(index - firstVisiblePosition) as WrapperView;
+                // The child index is the position of the group's first item (the previous group's
+                // end) minus the first visible position.
+                var child = _listView.GetChildAt((index == 0 ? 0 : _headerPositions[index - 1]) - firstVisiblePosition) as WrapperView;
                 if (child == null)
                 {
                     return;

@@ -48,6 +48,8 @@ namespace MySites.Android.Fragments
         private TextView _emptyListTextView;
         private IDisposable _hasFavoritesObserver;
         private IDisposable _appSettingsChanged;
+        private IDisposable _updateBitmapObserver;
+        private IDisposable _updateBitmapConnection;
 
         public override void OnAttach(Activity activity)
         {
@@ -140,9 +142,11 @@ namespace MySites.Android.Fragments
                 var updateBitmapSubject = _adapter.UpdateBitmapSubject;
                 // Requests from GetCustomView are batched every 250 ms, so fast scrolling gives
                 // one pass per batch instead of one per row. Windows with no requests arrive as
-                // empty lists and do nothing.
-                updateBitmapSubject.Buffer(TimeSpan.FromMilliseconds(250))
+                // empty lists and do nothing. Batches are handled on the UI thread, which owns the
+                // rows.
+                _updateBitmapObserver = updateBitmapSubject.Buffer(TimeSpan.FromMilliseconds(250))
                     .Where(x => x != null)
+                    .ObserveOn(SynchronizationContext.Current)
                     .Subscribe(async argsList =>
                     {
                         foreach (var args in argsList)
@@ -169,12 +173,17 @@ namespace MySites.Android.Fragments
                                     return;
                                 }
                                 args.ViewHolder.SetDescription(span);
-                            },192).ConfigureAwait(false);
+                            },192);
+                            // The finished download's source is released, so its registration on
+                            // the downloader's token does not pile up.
+                            if (args.ViewHolder.TokenSource == source)
+                                args.ViewHolder.TokenSource = null;
+                            source.Dispose();
                         }
                     });
                 // Connected before the adapter is attached. A plain Subject drops values that
                 // arrive with no subscriber, so the first rows' requests would otherwise be lost.
-                updateBitmapSubject.Connect();
+                _updateBitmapConnection = updateBitmapSubject.Connect();
                 _listView.Adapter = _adapter;
                 _listView.ItemClick += ListViewOnItemClick;
             }
@@ -200,6 +209,19 @@ namespace MySites.Android.Fragments
             var item = _viewModel.Items[itemClickEventArgs.Position];
             var itemInfo = new SingleItemInfo { Favorited = item.Item};
             _mainActivity.NavigateTo<SingleItemInfo>(typeof(SingleRssItemView), itemInfo);
+        }
+
+        public override void OnDestroyView()
+        {
+            _updateBitmapObserver?.Dispose();
+            _updateBitmapConnection?.Dispose();
+            base.OnDestroyView();
+        }
+
+        public override void OnDestroy()
+        {
+            _viewModel.Dispose();
+            base.OnDestroy();
         }
         
     }

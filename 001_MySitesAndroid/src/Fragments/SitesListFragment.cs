@@ -523,6 +523,7 @@ namespace MySites.Android.Fragments
             // references to this fragment.
             this._newEntriesFeedVisibilityObserver = 
                 this._viewModel.OnPropertyChanges(x => x.GroupedNewEntriesInfoVisible).Subscribe(this.ShowHeader);
+            this._newEntriesCountObserver?.Dispose();
             this._newEntriesCountObserver = this._viewModel.OnPropertyChanges(x => x.GroupedNewEntriesCount)
                 .Subscribe(this.ShowNewEntriesCount);
 

@@ -31,8 +31,9 @@ namespace MySites.Android.ViewModels {
 
 
 			// Events are observed on the constructing thread's context so the collection is only
-			// changed there; this needs a non-null context when the model is built.
-			EventsManager.Instance.FavoritedStatusChanged
+			// changed there; this needs a non-null context when the model is built. The
+			// subscription ends when the model is disposed.
+			RegisterDisposable(EventsManager.Instance.FavoritedStatusChanged
 				.ObserveOn(SynchronizationContext.Current)
 				.Subscribe(args => {
 
@@ -66,7 +67,7 @@ namespace MySites.Android.ViewModels {
 				}
 
 				OnPropertyChanged("HasFavorites");
-			});
+			}));
 		}
 
 
@@ -83,8 +84,8 @@ namespace MySites.Android.ViewModels {
 
 
 
-				// ConfigureAwait(false) means the adds below may run off the UI thread.
-				var itemsFromDb = await db.GetFavoritedItemsAsync().ConfigureAwait(false);
+				// The adds below run back on the caller's (UI) thread, which owns the collection.
+				var itemsFromDb = await db.GetFavoritedItemsAsync();
 
 				if (itemsFromDb != null) {
 

@@ -153,10 +153,12 @@ namespace MySites.Android.Views
 			var updateBitmapSubject = _adapter.UpdateBitmapSubject;
 			// GetView calls arrive in bursts while scrolling, so requests are batched every 250
 			// ms. Each one is then checked against the holder's current Position, so a row that
-			// was reused in the meantime doesn't get another item's images.
-			updateBitmapSubject
+			// was reused in the meantime doesn't get another item's images. Batches are handled on
+			// the UI thread, which owns the items and the rows.
+			RegisterDisposable(updateBitmapSubject
 				.Buffer(TimeSpan.FromMilliseconds(250))
 				.Where(x => x != null)
+				.ObserveOn(SynchronizationContext.Current)
 				.Subscribe(async argsList =>
 				{
 					var items = _filteredItems;
@@ -188,13 +190,18 @@ namespace MySites.Android.Views
 							if (args.ViewHolder.Position != args.Position)
 								return;
 							args.ViewHolder.SetDescription(span);
-						}, 192).ConfigureAwait(false);
+						}, 192);
+						// The finished download's source is released, so its registration on the
+						// shared token does not pile up.
+						if (args.ViewHolder.TokenSource == cts)
+							args.ViewHolder.TokenSource = null;
+						cts.Dispose();
 					}
-				});
+				}));
 			// Publish() builds a fresh connectable observable on each read of UpdateBitmapSubject,
 			// so the Buffer chain and this Connect must use the same instance held in
 			// updateBitmapSubject; reading the property again would connect a different one.
-			updateBitmapSubject.Connect();
+			RegisterDisposable(updateBitmapSubject.Connect());
 
 			//When in FavoritedStatus changed event raised, we need to update item in _filteredItems
 			_favStateChangedHandler = EventsManager.Instance.FavoritedStatusChanged

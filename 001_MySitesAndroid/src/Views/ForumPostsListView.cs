@@ -99,10 +99,12 @@ namespace MySites.Android.Views
             // unconnected stream that misses these bindings.
             var throttledSubject = _adapter.UpdateBitmapSubject;
             // Bindings are gathered for 250 ms so fast scrolling yields one batch of image
-            // downloads instead of one per row.
-            throttledSubject
+            // downloads instead of one per row; each batch is handled on the UI thread, which
+            // owns the items and the rows.
+            RegisterDisposable(throttledSubject
                 .Buffer(TimeSpan.FromMilliseconds(250))
                 .Where(x => x != null)
+                .ObserveOn(SynchronizationContext.Current)
                 .Subscribe(async argsList =>
                 {
                     var items = _model.Items.ToList();
@@ -145,13 +147,18 @@ namespace MySites.Android.Views
                                     args.ViewHolder.SetText((SpannableStringBuilder)span);
                                 },
                                 int.MaxValue
-                            )
-                            .ConfigureAwait(false);
+                            );
+
+                        // The finished download's source is released, so its registration on the
+                        // shared token does not pile up.
+                        if (args.ViewHolder.TokenSource == tokenSource)
+                            args.ViewHolder.TokenSource = null;
+                        tokenSource.Dispose();
                     }
-                });
+                }));
             // Connect only after subscribing, so no binding is published before the loader
             // listens.
-            throttledSubject.Connect();
+            RegisterDisposable(throttledSubject.Connect());
 
             _gestureDetector = new GestureDetector(this, new SwipeGestureDetector(
                 () =>

@@ -57,14 +57,14 @@ namespace MySites.Android.Views
 			_viewModel = new GroupedNewsFeedModel(this, _screenWidth);
 			RegisterDisposable(_viewModel);
 
-			// The menu and its command are set up only after InitUi has finished, so the command
-			// exists, and on the UI thread because of the captured synchronization context.
+			// The menu and its command are set up only after InitUi has finished well, so the
+			// command exists, and on the UI thread because of the captured synchronization context.
 			InitUi().ContinueWith(_ =>
 			{
 				SetOptionsMenu(Resource.Menu.NewsFeedViewOptions);
 
 				RegisterCommandForMenuItem(Resource.Id.MarkAllAsReadItem, _viewModel.MarkAllAsReadCommand);
-			}, TaskScheduler.FromCurrentSynchronizationContext());
+			}, CancellationToken.None, TaskContinuationOptions.OnlyOnRanToCompletion, TaskScheduler.FromCurrentSynchronizationContext());
 
 			using (var analytics = new Analytics(this))
 			{
@@ -235,7 +235,7 @@ namespace MySites.Android.Views
 
 						_listView.Post(() =>
 						{
-							_listView.SetSelectionFromTop(selectedIndex, 0);
+							_listView.SetSelectionFromTop(selectedIndex + _pmItems.Count, 0);
 						});
 					}
 				});
@@ -469,9 +469,11 @@ namespace MySites.Android.Views
 				(scrolledView, firstVisibleItem, visibleItemsCount, totalItemsCount) => { });
 
 			var updateImagesSubject = _adapter.UpdateBitmapSubject;
-			updateImagesSubject
+			// Batches are handled on the UI thread, which owns the items and the rows.
+			RegisterDisposable(updateImagesSubject
 				.Buffer(TimeSpan.FromMilliseconds(250))
 				.Where(x => x != null)
+				.ObserveOn(SynchronizationContext.Current)
 				.Subscribe(async argsList =>
 				{
 					foreach (var args in argsList)
@@ -507,9 +509,14 @@ namespace MySites.Android.Views
 								return;
 							}
 							args.ViewHolder.SetDescription(span);
-						}).ConfigureAwait(false);
+						});
+						// The finished download's source is released, so its registration on the
+						// shared token does not pile up.
+						if (args.ViewHolder.TokenSource == cts)
+							args.ViewHolder.TokenSource = null;
+						cts.Dispose();
 					}
-				});
+				}));
 
 			// The bitmap subject is connectable; nothing flows to the subscriber above until
 			// Connect, and disposing the connection stops it.

@@ -125,6 +125,7 @@ namespace MySites.Android.Views
             {
                 _feedTitle.Click -= FeedTitleOnClick;
                 _feedPubDate.Click -= FeedTitleOnClick;
+                _readStateHandler?.Dispose();
                 // Image spans hold resources of their own and are disposed explicitly when the
                 // view goes away.
                 var spanned = (ISpanned)FeedDescription.TextFormatted;
