@@ -282,14 +282,13 @@ namespace MySites.Android.Services
 
             resultIntent.PutExtra("FromNotification", true);
 
-            // Request code 0 with UpdateCurrent makes both notifications share one PendingIntent.
-            // The flags and action set below are on the same Intent object, which is then wrapped
-            // in the PendingIntent.
-            var pendingIntent = PendingIntent.GetActivity(context, 0, resultIntent, PendingIntentFlags.UpdateCurrent);
-
             resultIntent.SetFlags(ActivityFlags.NewTask | ActivityFlags.ClearTop);
 
             resultIntent.SetAction("android.intent.action.MAIN");
+
+            // Request code 0 with UpdateCurrent makes both notifications share one PendingIntent.
+            // The PendingIntent copies the Intent, so the flags and action are set before it.
+            var pendingIntent = PendingIntent.GetActivity(context, 0, resultIntent, PendingIntentFlags.UpdateCurrent);
 
             var notificationBuilder = new NotificationCompat.Builder(context).SetSmallIcon(Resource.Drawable.ic_mystar).SetContentTitle(content) // Notification title.
                 .SetContentText(context.Resources.GetString(Resource.String.ap_Text_Tap_To_View)) // the message to display.

@@ -52,6 +52,7 @@ namespace MySites.Android.Services
 					var dialog = new AppRateDialog(context);
 					var response = await dialog.ShowAsync();
 					analytics.SendEvent("Оценка приложения", "Ответ пользователя", response.ToString());
+					analytics.Dispose();
 
 					switch (response)
 					{

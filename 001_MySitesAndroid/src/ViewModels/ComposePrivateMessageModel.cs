@@ -122,12 +122,13 @@ namespace MySites.Android.ViewModels {
 
 		/// <summary>
 		/// Each setter refreshes the command's can-execute state because the send check reads all
-		/// three fields.
+		/// three fields; the text, which the model clears after sending, also raises its change.
 		/// </summary>
 		public string MessageText {
 			get { return _messageText; }
 			set {
 				_messageText = value;
+				OnPropertyChanged();
 				_sendMessageCommand.RaiseCanExecuteChanged();
 			}
 		}

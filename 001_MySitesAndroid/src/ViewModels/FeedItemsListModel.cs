@@ -248,7 +248,19 @@ namespace MySites.Android.ViewModels
 
                         var items = new List<RssFeedItem>();
 
-                        var feedContent = await HttpUtils.DownloadContent(this._feed.FeedUrl, this.CancellationTokenSource.Token);
+                        DownloadContentResult feedContent;
+                        try
+                        {
+                            feedContent = await HttpUtils.DownloadContent(this._feed.FeedUrl, this.CancellationTokenSource.Token);
+                        }
+                        catch (OperationCanceledException)
+                        {
+                            // A cancelled download also gives the busy flag and commands back.
+                            this.IsLoading = false;
+                            this._updateFeedCommand.RaiseCanExecuteChanged();
+                            this._addFeedToDbCommand.RaiseCanExecuteChanged();
+                            return;
+                        }
                         if (feedContent.ResponseStatusCode == System.Net.HttpStatusCode.OK)
                         {
                             var appSettingsManager = new AppSettingsManager(this.Context);

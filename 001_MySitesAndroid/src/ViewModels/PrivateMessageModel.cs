@@ -86,29 +86,38 @@ namespace MySites.Android.ViewModels
                 }
 
                 IsLoading = true;
-                var apiResponse = await new PrivateMessagesRequest(_site, CancellationTokenSource.Token).MarkMessageAsReadAsync(Message);
-                if (apiResponse.HttpStatusCode == 200)
+                try
                 {
-                    Message.IsRead = true;
-                    Message.MessageStatus = MessageStatus.Received;
-                    using (var db = new Database())
+                    var apiResponse = await new PrivateMessagesRequest(_site, CancellationTokenSource.Token).MarkMessageAsReadAsync(Message);
+                    if (apiResponse.HttpStatusCode == 200)
                     {
-                        await db.SavePrivateMessageAsync(Message);
-                    }
-                    // The single toggle now switches to "mark as unread". The view binds one
-                    // command and one title, and they swap after each successful change.
-                    ChangeMessageReadStatusTitle = _markAsUnreadTitle;
-                    ChangeMessageReadStatusCommand = _markAsUnreadCommand;
-                    ChangeMessageReadStatusCommand.RaiseCanExecuteChanged();
-                    EventsManager.Instance.SendPrivateMessageReadStatusChanged(Message);
+                        Message.IsRead = true;
+                        Message.MessageStatus = MessageStatus.Received;
+                        using (var db = new Database())
+                        {
+                            await db.SavePrivateMessageAsync(Message);
+                        }
+                        // The single toggle now switches to "mark as unread". The view binds one
+                        // command and one title, and they swap after each successful change.
+                        ChangeMessageReadStatusTitle = _markAsUnreadTitle;
+                        ChangeMessageReadStatusCommand = _markAsUnreadCommand;
+                        ChangeMessageReadStatusCommand.RaiseCanExecuteChanged();
+                        EventsManager.Instance.SendPrivateMessageReadStatusChanged(Message);
 
-                    using (var serv = new Analytics(Context))
-                    {
-                        serv.SendEvent("Личное сообщение", "Пометка сообщения прочитанным");
+                        using (var serv = new Analytics(Context))
+                        {
+                            serv.SendEvent("Личное сообщение", "Пометка сообщения прочитанным");
+                        }
                     }
                 }
-                // IsLoading is cleared only here. If the await throws, it stays true.
-                IsLoading = false;
+                catch (OperationCanceledException)
+                {
+                }
+                finally
+                {
+                    // Cleared also when the request is cancelled.
+                    IsLoading = false;
+                }
             }, _ => Message != null && _isReceivedMessage && !Message.IsRead);
 
             // Mirrors the mark-as-read command in the other direction and only applies to a
@@ -121,26 +130,35 @@ namespace MySites.Android.ViewModels
                 }
 
                 IsLoading = true;
-                var apiResponse = await new PrivateMessagesRequest(_site, CancellationTokenSource.Token).MarkMessageAsUnreadAsync(Message);
-                if (apiResponse.HttpStatusCode == 200)
+                try
                 {
-                    Message.IsRead = false;
-                    Message.MessageStatus = MessageStatus.ReceivedNotRead;
-                    using (var db = new Database())
+                    var apiResponse = await new PrivateMessagesRequest(_site, CancellationTokenSource.Token).MarkMessageAsUnreadAsync(Message);
+                    if (apiResponse.HttpStatusCode == 200)
                     {
-                        await db.SavePrivateMessageAsync(Message);
-                    }
-                    ChangeMessageReadStatusTitle = _markAsReadTitle;
-                    ChangeMessageReadStatusCommand = _markAsReadCommand;
-                    ChangeMessageReadStatusCommand.RaiseCanExecuteChanged();
-                    EventsManager.Instance.SendPrivateMessageReadStatusChanged(Message);
+                        Message.IsRead = false;
+                        Message.MessageStatus = MessageStatus.ReceivedNotRead;
+                        using (var db = new Database())
+                        {
+                            await db.SavePrivateMessageAsync(Message);
+                        }
+                        ChangeMessageReadStatusTitle = _markAsReadTitle;
+                        ChangeMessageReadStatusCommand = _markAsReadCommand;
+                        ChangeMessageReadStatusCommand.RaiseCanExecuteChanged();
+                        EventsManager.Instance.SendPrivateMessageReadStatusChanged(Message);
 
-                    using (var serv = new Analytics(Context))
-                    {
-                        serv.SendEvent("Личное сообщение", "Пометка сообщения непрочитанным");
+                        using (var serv = new Analytics(Context))
+                        {
+                            serv.SendEvent("Личное сообщение", "Пометка сообщения непрочитанным");
+                        }
                     }
                 }
-                IsLoading = false;
+                catch (OperationCanceledException)
+                {
+                }
+                finally
+                {
+                    IsLoading = false;
+                }
             }, _ => Message != null && _isReceivedMessage && Message.IsRead);
 
             _sendReplyCommand = new DelegateCommand(async _ =>
@@ -278,9 +296,8 @@ namespace MySites.Android.ViewModels
                     {
                         serv.SendEvent("Личное сообщение", "Отправка ответа на личное сообщение");
                     }
-                    // The backing field is set directly, so the send command's CanExecute is not
-                    // refreshed here.
-                    _replyText = string.Empty;
+                    // The property raises its change and refreshes the send command's CanExecute.
+                    ReplyText = string.Empty;
                     if (_messageSentCallback != null)
                     {
                         _messageSentCallback(newMessage);
@@ -317,6 +334,7 @@ namespace MySites.Android.ViewModels
             set
             {
                 _replyText = value;
+                OnPropertyChanged();
                 _sendReplyCommand.RaiseCanExecuteChanged();
             }
         }
@@ -324,7 +342,7 @@ namespace MySites.Android.ViewModels
         public DelegateCommand ChangeMessageReadStatusCommand
         {
             get { return _changeMessageReadStatusCommand; }
-            set { _changeMessageReadStatusCommand = value; }
+            set { SetProperty(ref _changeMessageReadStatusCommand, value); }
         }
 
         public string ChangeMessageReadStatusTitle

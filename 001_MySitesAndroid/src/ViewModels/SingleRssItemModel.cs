@@ -141,17 +141,17 @@ namespace MySites.Android.ViewModels
                 var item = Provider.CurrentItem;
                 if (!item.IsRead) return;
 
-                // Unlike marking as read, the event here is sent before the database update
-                // finishes.
+                // As for marking as read, the event is sent once the database update has
+                // finished, so listeners that reload read the new state.
                 item.IsRead = false;
-
-                //Отсылаем событие об изменении состояния записи
-                EventsManager.Instance.SendRssItemReadStatusChanged(item);
 
                 using (var db = new Database())
                 {
                     await db.UpdateRssFeedItemAsync(item);
                 }
+
+                //Отсылаем событие об изменении состояния записи
+                EventsManager.Instance.SendRssItemReadStatusChanged(item);
 
                 ChangeItemReadStatusCommand = _markAsReadCommand;
                 ChangeItemReadStatusCommand.RaiseCanExecuteChanged();
@@ -187,7 +187,7 @@ namespace MySites.Android.ViewModels
                 EventsManager.Instance.SendFavoritedStatusChanged(feedItem, favoritedItem);
 
                 ChangeItemFavoriteStatusCommand = _removeFromFavoritesCommand;
-                ChangeItemReadStatusCommand.RaiseCanExecuteChanged();
+                ChangeItemFavoriteStatusCommand.RaiseCanExecuteChanged();
                 OnPropertyChanged("CurrentItemStatusChanged");
                 _context.ShowToast(_entryAddedToFavoritesMsg);
 
@@ -223,7 +223,7 @@ namespace MySites.Android.ViewModels
                     .SendFavoritedStatusChanged(res ?? feedItem, favoritedItem);
 
                 ChangeItemFavoriteStatusCommand = _addToFavoritesCommand;
-                ChangeItemReadStatusCommand.RaiseCanExecuteChanged();
+                ChangeItemFavoriteStatusCommand.RaiseCanExecuteChanged();
                 OnPropertyChanged("CurrentItemStatusChanged");
                 _context.ShowToast(_entryRemovedFromFavoritesMsg);
 

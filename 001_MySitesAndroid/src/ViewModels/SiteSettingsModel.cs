@@ -106,7 +106,8 @@ namespace MySites.Android.ViewModels
                 existingRssFeeds = await db.GetRssFeedsForSiteAsync(_site);
             }
 
-            Items = new List<FeedModel>();
+            // The list is filled first and then set, so its change notification carries the feeds.
+            var items = new List<FeedModel>();
             // Feeds are listed in title order. FeedTitle must not be null, as both the sort and
             // ToLowerInvariant depend on it.
             foreach (var existingRssFeed in existingRssFeeds.OrderBy(x => x.FeedTitle))
@@ -122,8 +123,9 @@ namespace MySites.Android.ViewModels
                     if (!string.IsNullOrWhiteSpace(moduleName) && existingRssFeed.FeedTitle.ToLowerInvariant() != moduleName.ToLowerInvariant())
                         feed.ModuleTitle = moduleName;
                 }
-                Items.Add(feed);
+                items.Add(feed);
             }
+            Items = items;
             IsLoading = false;
         }
 

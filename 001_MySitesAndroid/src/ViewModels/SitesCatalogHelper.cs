@@ -289,17 +289,17 @@ namespace MySites.Android.ViewModels
                 }
 
                 // Only the first forum feed counts. Its items set the unread count and are then
-                // cleared, so they are not saved as feed items. Without a forum feed the count is
-                // reset to 0.
+                // cleared, so they are not saved as feed items. Without a forum feed the stored
+                // count is kept.
                 var downloadedForum = downloadedFeeds.FirstOrDefault(x => x.ModuleType == ModuleType.Forum);
                 var unreadItemsCount = 0;
                 if (downloadedForum != null)
                 {
                     unreadItemsCount = downloadedForum.Items.Count;
                     downloadedForum.Items.Clear();
+                    await db.SetForumUnreadItemsCountAsync(existingSite, unreadItemsCount);
                 }
 
-                await db.SetForumUnreadItemsCountAsync(existingSite, unreadItemsCount);
                 await db.SaveFeedsForSiteAsync(existingSite, downloadedFeeds);
                 foreach (var downloadedFeed in downloadedFeeds)
                 {

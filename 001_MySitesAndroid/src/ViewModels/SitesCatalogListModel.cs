@@ -55,7 +55,7 @@ namespace MySites.Android.ViewModels
 			{
 				var siteFromCatalog = (CategorySite)site;
 
-				Uri contentUrl = !siteFromCatalog.Host.StartsWith("http://") ?
+				Uri contentUrl = !siteFromCatalog.Host.StartsWith("http://") && !siteFromCatalog.Host.StartsWith("https://") ?
 					new Uri("http://" + siteFromCatalog.Host) : new Uri(siteFromCatalog.Host);
 
 				// Int32.MinValue ids are set on a feed that has no database row yet.

@@ -26,6 +26,7 @@ namespace MySites.Android.Views
 		/// exchange runs only once.
 		/// </summary>
 		private bool _gettingToken;
+		private const string CallbackUrl = "http://apps.ucoz.net/auth/mysites";
 
 		/// <summary>
 		/// async void: awaiting Init lets the view appear before the auth page URL is known, and a
@@ -88,12 +89,12 @@ namespace MySites.Android.Views
 			if (_gettingToken)
 				return;
 
-			if (url.StartsWith("http://apps.ucoz.net/auth/mysites"))
+			if (url.StartsWith(CallbackUrl))
 			{
 				_gettingToken = true;
 
-				// Stops the WebView from loading the callback address itself; only its query
-				// string is needed.
+				// The callback address is not loaded (ShouldOverrideUrlLoading keeps it from
+				// starting); only its query string is needed.
 				view.StopLoading();
 				var parameters = new System.Uri(url).GetQueryParamsDictionary();
 
@@ -162,6 +163,14 @@ namespace MySites.Android.Views
 			public override void OnPageStarted(WebView view, string url, Bitmap favicon)
 			{
 				_context.WebPageStarted(view, url);
+			}
+
+			// The redirect to the callback is taken here, before any request for it starts, so the
+			// token and verifier never leave the device.
+			public override bool ShouldOverrideUrlLoading(WebView view, string url)
+			{
+				_context.WebPageStarted(view, url);
+				return url.StartsWith(CallbackUrl);
 			}
 		}
 

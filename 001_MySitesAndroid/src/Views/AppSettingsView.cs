@@ -32,8 +32,8 @@ namespace MySites.Android.Views
 			BindPrefSummaryToValue(FindPreference("story_font_size"));
 			BindPrefSummaryToValue(FindPreference("sync_network"));
 			BindPrefSummaryToValue(FindPreference("sync_connection"));
-			// Registered here and unregistered in OnStop; the OnSharedPreferenceChanged events
-			// below come only while this listener is registered.
+			// Registered here and again in OnRestart, unregistered in OnStop; the
+			// OnSharedPreferenceChanged events below come only while this listener is registered.
 			PreferenceManager.GetDefaultSharedPreferences(this).RegisterOnSharedPreferenceChangeListener(this);
 			_appSettingsManager = new AppSettingsManager(this);
 			using (var analytics = new Analytics(this))
@@ -98,6 +98,12 @@ namespace MySites.Android.Views
 			// Called once by hand so the summary is filled in when the screen opens, before any
 			// change happens.
 			prefChangeListener.OnPreferenceChange(preference, PreferenceManager.GetDefaultSharedPreferences(preference.Context).GetString(preference.Key, ""));
+		}
+
+		protected override void OnRestart()
+		{
+			base.OnRestart();
+			PreferenceManager.GetDefaultSharedPreferences(this).RegisterOnSharedPreferenceChangeListener(this);
 		}
 
 		protected override void OnStop()

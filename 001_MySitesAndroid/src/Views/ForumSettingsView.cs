@@ -8,6 +8,7 @@ using MySites.Android.Utils;
 using MySites.Android.ViewModels;
 using MySites.Core.Entities;
 using System;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace MySites.Android.Views
@@ -51,7 +52,8 @@ namespace MySites.Android.Views
             RegisterDisposable(_isLoadingListener);
             
             // The layout is only set after the list loads, so InitUi never runs with the checkbox
-            // container missing. The continuation runs on the UI thread.
+            // container missing. The continuation runs on the UI thread, and not at all when the
+            // load failed.
             _forumSettingsModel.InitList()
                 .ContinueWith(x =>
                 {
@@ -64,7 +66,7 @@ namespace MySites.Android.Views
                         googleAnalyticsService.SendView("Настройки форума");
                     }
 
-                }, TaskScheduler.FromCurrentSynchronizationContext());
+                }, CancellationToken.None, TaskContinuationOptions.OnlyOnRanToCompletion, TaskScheduler.FromCurrentSynchronizationContext());
         }
 
         private void InitUi()

@@ -84,7 +84,7 @@ namespace MySites.Android.Views
             RegisterCommandForMenuItem( Resource.Id.MarkAllAsRead, _privateMessagesListModel.MarkAllAsReadCommand );
             RegisterCommandForMenuItem( Resource.Id.ComposeNewMessage, _privateMessagesListModel.ComposeNewMessageCommand );
 
-            var color = new Color( 0xE8E8E8 );
+            var color = new Color( unchecked( ( int )0xFFE8E8E8 ) );
             SupportActionBar.SetBackgroundDrawable( new ColorDrawable( color ) );
             // Tab mode is set before the tabs are added below.
             SupportActionBar.NavigationMode = ( int )ActionBarNavigationMode.Tabs;

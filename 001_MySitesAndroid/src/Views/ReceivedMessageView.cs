@@ -107,8 +107,8 @@ namespace MySites.Android.Views
 		}
 
 		/// <summary>
-		/// Asks before leaving only while a reply is typed. When _askOnExit is false, the question
-		/// is skipped.
+		/// Asks before leaving only while a reply is typed. When _askOnExit is false, or the model
+		/// is not built yet, the question is skipped.
 		/// </summary>
 		public override void OnBackPressed()
 		{
@@ -118,7 +118,7 @@ namespace MySites.Android.Views
 				return;
 			}
 
-			if( _model.HasReply )
+			if( _model != null && _model.HasReply )
 			{
 				var questionDialog = new QuestionDialog( this, Resources.GetString( Resource.String.DiscardReplyQuestion ) );
 

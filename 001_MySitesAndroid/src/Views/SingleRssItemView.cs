@@ -295,6 +295,7 @@ namespace MySites.Android.Views
             catch (Exception ex)
             {
                 Log.Info("", ex.Message);
+                Finish();
             }
 
         }

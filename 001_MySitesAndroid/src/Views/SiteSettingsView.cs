@@ -62,7 +62,7 @@ namespace MySites.Android.Views
             // Puts the cursor at the end of the name; DisplayName must not be null.
             _siteDisplayName.SetSelection(_viewModel.Site.DisplayName.Length);
             var imm = (InputMethodManager)GetSystemService(Context.InputMethodService);
-            imm.HideSoftInputFromInputMethod(_siteDisplayName.WindowToken, HideSoftInputFlags.None);
+            imm.HideSoftInputFromWindow(_siteDisplayName.WindowToken, HideSoftInputFlags.None);
 
             _notifyOnNewEntries.Checked = _viewModel.Site.ShowNotificationsOnNewItems;
             _downloadPrivateMessages.Checked = _viewModel.Site.HasPrivateMessages;
@@ -143,10 +143,11 @@ namespace MySites.Android.Views
             }
             else
             {
-                // Unchecking clears the tokens, then deletes messages and saves without waiting.
+                // Unchecking clears the tokens, then deletes messages and, once they are deleted,
+                // saves without waiting.
                 _viewModel.Site.AccessToken = null;
                 _viewModel.Site.AccessTokenSecret = null;
-                _viewModel.DeleteAllPrivateMessages().ContinueWith<System.Threading.Tasks.Task>(_ => _viewModel.SaveSiteSettings());
+                _viewModel.DeleteAllPrivateMessages().ContinueWith<System.Threading.Tasks.Task>(_ => _viewModel.SaveSiteSettings(), System.Threading.Tasks.TaskContinuationOptions.OnlyOnRanToCompletion);
             }
         }
 

@@ -107,7 +107,7 @@ namespace MySites.Android.Views
             }
             else
             {
-                var hostUri = !siteFromCatalog.Host.StartsWith("http://")
+                var hostUri = !siteFromCatalog.Host.StartsWith("http://") && !siteFromCatalog.Host.StartsWith("https://")
                     ? new Uri("http://" + siteFromCatalog.Host)
                     : new Uri(siteFromCatalog.Host);
                 // Builds a temporary feed for preview: MinValue ids and the MaxValue module type

@@ -205,7 +205,7 @@ namespace Android.Views.InputMethods
         /// <summary>Whether the soft keyboard is shown; hiding it clears this.</summary>
         public static bool SoftInputShown { get; set; }
 
-        public bool HideSoftInputFromInputMethod(Android.OS.IBinder token, HideSoftInputFlags flags)
+        public bool HideSoftInputFromWindow(Android.OS.IBinder token, HideSoftInputFlags flags)
         {
             var wasShown = SoftInputShown;
             SoftInputShown = false;
