@@ -104,9 +104,7 @@ namespace MySites.Core
                 }
                 else
                 {
-                    var messageInfoResponse = await pmRequest.GetAllMessagesInfoAsync().ConfigureAwait(false);
-
-                    var allMessagesInfoResponse = messageInfoResponse;
+                    var allMessagesInfoResponse = await pmRequest.GetAllMessagesInfoAsync().ConfigureAwait(false);
                     if (allMessagesInfoResponse.HttpStatusCode == 200 && allMessagesInfoResponse.ResponseObject != null)
                     {
                         var allMessagesInfo = allMessagesInfoResponse.ResponseObject;
@@ -170,8 +168,7 @@ namespace MySites.Core
         /// <param name="cancellationToken">Token which can be used to cancel current method execution</param>        
         public static Task<FeedDownloadResult> DownloadNewFeedItems(RssFeed feed, IAppSettings appSettings, CancellationToken cancellationToken)
         {
-            var numberOfEntriesToKeep = appSettings.NumberOfEntriesToKeep;
-            return DownloadNewFeedItems(feed.Id, feed.SiteId, feed.FeedUrl, feed.ModuleType, numberOfEntriesToKeep, cancellationToken, appSettings.ApplicationLanguage);
+            return DownloadNewFeedItems(feed.Id, feed.SiteId, feed.FeedUrl, feed.ModuleType, appSettings.NumberOfEntriesToKeep, cancellationToken, appSettings.ApplicationLanguage);
         }
 
         /// <summary>
@@ -303,13 +300,12 @@ namespace MySites.Core
                     rssFeedItem.ModuleType = moduleType;
                     rssFeedItem.FeedId = feedId;
                     rssFeedItem.SiteId = siteId;
-                    rssFeedItem.ModuleType = moduleType;
                     itemsToSave.Add(rssFeedItem);
                 }
 
                 if (itemsToSave.Count > 0)
                 {
-                    var insertedCount = await db.SaveRssFeedItemsAsync(itemsToSave).ConfigureAwait(false);
+                    await db.SaveRssFeedItemsAsync(itemsToSave).ConfigureAwait(false);
                 }
 
                 // Trimming runs after saving, so just-saved items can be removed at once if they
