@@ -87,16 +87,16 @@ namespace MySites.Core
 			for (var i = 0; i < charCount; i++)
 			{
 				var bIdx = byteIndex + i;
-				var topChar = chars[charIndex + i];
-				var replacementStringIndex = _reverseLookupDictionary.ContainsKey(topChar) ? _reverseLookupDictionary[topChar] : -1;
+				var currentChar = chars[charIndex + i];
+				var alphabetIndex = _reverseLookupDictionary.ContainsKey(currentChar) ? _reverseLookupDictionary[currentChar] : -1;
 
-				if (replacementStringIndex == -1)
+				if (alphabetIndex == -1)
 				{
-					bytes[bIdx] = (byte)unknownChar;
+					bytes[bIdx] = unknownChar;
 					continue;
 				}
 
-				bytes[bIdx] = (byte)replacementStringIndex;
+				bytes[bIdx] = (byte)alphabetIndex;
 			}
 
 			return charCount;
@@ -134,7 +134,7 @@ namespace MySites.Core
 
 			for (int i = 0; i < byteCount; i++)
 			{
-				chars[i + charIndex] = srcAlphabet[(int)bytes[byteIndex + i]];
+				chars[i + charIndex] = srcAlphabet[bytes[byteIndex + i]];
 			}
 
 			return byteCount;
