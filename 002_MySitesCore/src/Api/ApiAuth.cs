@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Net;
 using System.Net.Http;
 using System.Text;
 using System.Threading;
@@ -90,7 +91,7 @@ namespace MySites.Core.Api
 
                 // Cancellation is caught below and turned into a null result rather than thrown.
                 var downloadContentResult = await HttpUtils.DownloadContent(resourceUrl, cancellationToken, authorization);
-                return (int)downloadContentResult.ResponseStatusCode != 200
+                return downloadContentResult.ResponseStatusCode != HttpStatusCode.OK
                     ? null
                     : JsonConvert.DeserializeObject<AccessTokenResponse>(downloadContentResult.Content);
             }
@@ -124,7 +125,7 @@ namespace MySites.Core.Api
                 var authorization = GetAuthHeader(resourceUrl, authKeyValues, HttpMethod.Get);
 
                 var downloadContentResult = await HttpUtils.DownloadContent(resourceUrl, cancellationToken, authorization);
-                if ((int)downloadContentResult.ResponseStatusCode != 200)
+                if (downloadContentResult.ResponseStatusCode != HttpStatusCode.OK)
                     return false;
 
                 _requestTokenResult = JsonConvert.DeserializeObject<RequestTokenResult>(downloadContentResult.Content);
@@ -207,11 +208,11 @@ namespace MySites.Core.Api
         /// </summary>
         public static string EscapeString(string unencoded)
         {
-            var bytedunencoded = Encoding.UTF8.GetBytes(unencoded);
+            var unencodedBytes = Encoding.UTF8.GetBytes(unencoded);
             var escaped = new StringBuilder();
-            for (var i = 0; i < bytedunencoded.Length; i++)
+            for (var i = 0; i < unencodedBytes.Length; i++)
             {
-                var b = bytedunencoded[i];
+                var b = unencodedBytes[i];
                 if ((0x41 <= b && b <= 0x5a) || (0x61 <= b && b <= 0x7a) || (0x30 <= b && b <= 0x39) || (b == 0x2d) ||
                     (b == 0x2e) || (b == 0x5f) || (b == 0x7e))
                 {
