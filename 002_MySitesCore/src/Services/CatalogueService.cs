@@ -7,7 +7,7 @@ namespace MySites.Core.Services
 {
     public class CatalogueService
     {
-        private readonly CatalogueRestService _simpleRestService;
+        private readonly CatalogueRestService _catalogueRestService;
 
         /// <summary>
         /// One token source is shared by every request from this instance.
@@ -16,7 +16,7 @@ namespace MySites.Core.Services
 
         public CatalogueService()
         {
-            _simpleRestService = new CatalogueRestService();
+            _catalogueRestService = new CatalogueRestService();
         }
 
         /// <summary>
@@ -27,7 +27,7 @@ namespace MySites.Core.Services
         {
             var cataloguesUrl = string.Format("http://catalogue-host.example/catalogue/mysites.{0}.json", language);
 
-            _simpleRestService.MakeRequest<Catalogue>(cataloguesUrl, "GET", success, error, _cancellationTokenSource.Token);
+            _catalogueRestService.MakeRequest<Catalogue>(cataloguesUrl, "GET", success, error, _cancellationTokenSource.Token);
         }
 
         /// <summary>
@@ -35,9 +35,9 @@ namespace MySites.Core.Services
         /// </summary>
         public void GetLanguagesAsync(Action<List<string>> success, Action<Exception> error)
         {
-            var cataloguesUrl = string.Format("http://catalogue-host.example/catalogue/cat.lngs");
+            var cataloguesUrl = "http://catalogue-host.example/catalogue/cat.lngs";
 
-            _simpleRestService.MakeRequest<string>(cataloguesUrl, "GET", success, error, _cancellationTokenSource.Token);
+            _catalogueRestService.MakeRequest<string>(cataloguesUrl, "GET", success, error, _cancellationTokenSource.Token);
         }
     }
 }
