@@ -47,9 +47,8 @@ namespace MySites.Core.CmsStuff.RssFeedsDetectors
 
             // && binds tighter than ||: it matches "<rss" at the start, an XML prolog followed by
             // "<rss", or "<feed" anywhere.
-            var canDetectCms = _downloadedContentResult.Content.StartsWith("<rss") || _downloadedContentResult.Content.StartsWith("<?xml") && _downloadedContentResult.Content.Contains("<rss")
+            return _downloadedContentResult.Content.StartsWith("<rss") || _downloadedContentResult.Content.StartsWith("<?xml") && _downloadedContentResult.Content.Contains("<rss")
                 || _downloadedContentResult.Content.Contains("<feed"); // Atom feeds here
-            return canDetectCms;
         }
 
         public override Task<List<RssFeed>> DownloadActiveRssFeeds(Uri urlToProcess, CancellationToken cancellationToken, IAppSettings appSettings, IProgress<int> progress = null)

@@ -71,9 +71,9 @@ namespace MySites.Core.CmsStuff.RssFeedsDetectors
                 && userInfoTask.Result.ResponseStatusCode == System.Net.HttpStatusCode.OK
                 && groupInfoTask.Result.ResponseStatusCode == System.Net.HttpStatusCode.OK)
             {
-                var tryParseString = RssFeed.TryParseString(wallPostsTask.Result.Content, appSettings, CmsType.Vkontakte);
+                var wallFeed = RssFeed.TryParseString(wallPostsTask.Result.Content, appSettings, CmsType.Vkontakte);
                 // Wall posts that do not parse give an empty list rather than null.
-                if (tryParseString == null)
+                if (wallFeed == null)
                 {
                     return resultList;
                 }
@@ -137,13 +137,13 @@ namespace MySites.Core.CmsStuff.RssFeedsDetectors
                     progress.Report(100);
                 }
 
-                tryParseString.FeedTitle = feedTitle;
-                tryParseString.ContentUrl = new Uri("https://vk.com/" + vkEntityId);
-                tryParseString.FeedUrl = wallPostsUrl;
-                tryParseString.ModuleType = ModuleType.VkPage;
+                wallFeed.FeedTitle = feedTitle;
+                wallFeed.ContentUrl = new Uri("https://vk.com/" + vkEntityId);
+                wallFeed.FeedUrl = wallPostsUrl;
+                wallFeed.ModuleType = ModuleType.VkPage;
                 // A wall with no posts is still returned, but marked inactive.
-                tryParseString.IsActive = tryParseString.Items.Count > 0;
-                resultList.Add(tryParseString);
+                wallFeed.IsActive = wallFeed.Items.Count > 0;
+                resultList.Add(wallFeed);
 
                 return resultList;
             }
