@@ -303,7 +303,7 @@ namespace MySites.Android.Views
 
 						// Below API 11 the status change waits for the animation to end; on newer
 						// versions it starts at once while the animation plays.
-						if ((int)Build.VERSION.SdkInt < 11)
+						if (Build.VERSION.SdkInt < BuildVersionCodes.Honeycomb)
 						{
 							// Register the onAnimationEnd() callback with the animation object.
 							EventHandler<Animation.AnimationEndEventArgs> animOnAnimationEnd = null;
@@ -334,7 +334,7 @@ namespace MySites.Android.Views
 
 						Animation anim = AnimationUtils.LoadAnimation(this, Resource.Animation.delete_rss_item);
 
-						if ((int)Build.VERSION.SdkInt < 11)
+						if (Build.VERSION.SdkInt < BuildVersionCodes.Honeycomb)
 						{
 							// Register the onAnimationEnd() callback with the animation object.
 							EventHandler<Animation.AnimationEndEventArgs> animOnAnimationEnd = null;
