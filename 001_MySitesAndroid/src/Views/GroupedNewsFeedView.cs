@@ -139,10 +139,10 @@ namespace MySites.Android.Views
 					// item are ignored.
 					if(state.ChangedRssItem == null) return;
 
-					var oldState = _feedItems.FirstOrDefault(item => item.Item.Id == state.ChangedRssItem.Id);
-					if(oldState != null)
+					var feedItem = _feedItems.FirstOrDefault(item => item.Item.Id == state.ChangedRssItem.Id);
+					if(feedItem != null)
 					{
-						oldState.Item.IsInFavorites = state.ChangedRssItem.IsInFavorites;
+						feedItem.Item.IsInFavorites = state.ChangedRssItem.IsInFavorites;
 
 						_adapter.NotifyDataSetChanged();
 
@@ -193,10 +193,10 @@ namespace MySites.Android.Views
 				{
 					foreach (var changedItem in changedItems)
 					{
-						var feedItem = _pmItems.FirstOrDefault(x => x.Id == changedItem.Id);
-						if(feedItem != null)
+						var pmItem = _pmItems.FirstOrDefault(x => x.Id == changedItem.Id);
+						if(pmItem != null)
 						{
-							feedItem.IsRead = changedItem.IsRead;
+							pmItem.IsRead = changedItem.IsRead;
 						}
 					}
 
@@ -317,11 +317,11 @@ namespace MySites.Android.Views
 					// File.Create truncates any existing file, so every write is a full snapshot
 					// of the items currently shown.
 					using (var fileStream = File.Create(filename))
-					using (var stramWriter = new StreamWriter(fileStream))
+					using (var streamWriter = new StreamWriter(fileStream))
 					{
 						var serializer = new JsonSerializer();
 						serializer.Formatting = Newtonsoft.Json.Formatting.None;
-						serializer.Serialize(stramWriter, _viewModel.GetShownItems());
+						serializer.Serialize(streamWriter, _viewModel.GetShownItems());
 					}
 				}
 				catch (Exception e)
@@ -359,7 +359,7 @@ namespace MySites.Android.Views
 
 					// Below API 11 the status change and row update wait until the animation ends.
 					// Newer versions apply them at once and animate alongside.
-					if((int)Build.VERSION.SdkInt < 11)
+					if(Build.VERSION.SdkInt < BuildVersionCodes.Honeycomb)
 					{
 						EventHandler<Animation.AnimationEndEventArgs> animOnAnimationEnd = null;
 						animOnAnimationEnd = async (sender, args) =>
@@ -415,7 +415,7 @@ namespace MySites.Android.Views
 
 					var anim = AnimationUtils.LoadAnimation(this, Resource.Animation.HorizontalSwipeRightToLeft);
 
-					if((int)Build.VERSION.SdkInt < 11)
+					if(Build.VERSION.SdkInt < BuildVersionCodes.Honeycomb)
 					{
 						EventHandler<Animation.AnimationEndEventArgs> animOnAnimationEnd = null;
 						animOnAnimationEnd = async (sender, args) =>
