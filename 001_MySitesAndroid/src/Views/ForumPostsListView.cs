@@ -97,11 +97,11 @@ namespace MySites.Android.Views
             // Only the published connection built here feeds the buffered image loader; each read
             // of UpdateBitmapSubject publishes anew, so a second read would give a separate,
             // unconnected stream that misses these bindings.
-            var throttledSubject = _adapter.UpdateBitmapSubject;
+            var updateBitmapSubject = _adapter.UpdateBitmapSubject;
             // Bindings are gathered for 250 ms so fast scrolling yields one batch of image
             // downloads instead of one per row; each batch is handled on the UI thread, which
             // owns the items and the rows.
-            RegisterDisposable(throttledSubject
+            RegisterDisposable(updateBitmapSubject
                 .Buffer(TimeSpan.FromMilliseconds(250))
                 .Where(x => x != null)
                 .ObserveOn(SynchronizationContext.Current)
@@ -158,7 +158,7 @@ namespace MySites.Android.Views
                 }));
             // Connect only after subscribing, so no binding is published before the loader
             // listens.
-            RegisterDisposable(throttledSubject.Connect());
+            RegisterDisposable(updateBitmapSubject.Connect());
 
             _gestureDetector = new GestureDetector(this, new SwipeGestureDetector(
                 () =>
@@ -184,12 +184,12 @@ namespace MySites.Android.Views
                     await Task.Delay(200);
 
                     // An empty topic gives -1 here; selecting it is skipped.
-                    var count = _model.Items.Count - 1;
-                    if (count < 0)
+                    var lastIndex = _model.Items.Count - 1;
+                    if (lastIndex < 0)
                         return;
 
                     // Opens the topic at its latest post.
-                    _listView.SetSelection(count);
+                    _listView.SetSelection(lastIndex);
                 }, TaskScheduler.FromCurrentSynchronizationContext());
 
             using (var googleAnalyticsService = new Analytics(this))
@@ -358,9 +358,7 @@ namespace MySites.Android.Views
             public ForumPostModel GetItemForView(View view)
             {
                 var holder = (ViewHolder)view.Tag;
-                var item = _items.FirstOrDefault(x => x.Post.PostId == holder.ItemId);
-
-                return item;
+                return _items.FirstOrDefault(x => x.Post.PostId == holder.ItemId);
             }
 
             protected override View GetCustomView(int position, View convertView, ViewGroup parent)
@@ -372,8 +370,8 @@ namespace MySites.Android.Views
                 ViewHolder viewHolder;
                 if (convertView == null)
                 {
-                    var vi = (LayoutInflater)Context.GetSystemService(Context.LayoutInflaterService);
-                    convertView = vi.Inflate(_itemLayoutId, null);
+                    var inflater = (LayoutInflater)Context.GetSystemService(Context.LayoutInflaterService);
+                    convertView = inflater.Inflate(_itemLayoutId, null);
                     viewHolder = GenerateHolder(convertView);
                     convertView.Tag = viewHolder;
                 }
