@@ -263,10 +263,9 @@ namespace MySites.Android.Views
                         }
                         else
                         {
-                            var itemProvider = new FavoritedItemProvider(item.Favorited);
+                            provider = new FavoritedItemProvider(item.Favorited);
                             host = item.Favorited.Host;
                             favicon = item.Favorited.FaviconUrl;
-                            provider = itemProvider;
                             SetTitle(item.Favorited.SiteDisplayName);
                             using (var analytics = new Analytics(this))
                             {
