@@ -110,8 +110,8 @@ public class SplashActivity : global::Android.App.Activity
             }
         }
 
-        AppSettingsManager appUpdateChecker = new AppSettingsManager(this);
-        var lastUpdateCheckTime = appUpdateChecker.LastNewVersionCheck;
+        AppSettingsManager appSettings = new AppSettingsManager(this);
+        var lastUpdateCheckTime = appSettings.LastNewVersionCheck;
         // At most one version check per day; the timestamp is saved only after a non-empty 200
         // response, so failed downloads are retried on the next launch.
         if (lastUpdateCheckTime.AddDays(1.0) < DateTime.UtcNow)
@@ -173,25 +173,25 @@ public class SplashActivity : global::Android.App.Activity
             var pi = this.PackageManager.GetPackageInfo(this.PackageName, 0);
             var currentVersion = pi.VersionCode;
 
-            var downloadContentResult = await HttpUtils.DownloadContent(new global::System.Uri("http://apps.example/updates/android.upd"), global::System.Threading.CancellationToken.None, null).ConfigureAwait(false);
+            var versionResponse = await HttpUtils.DownloadContent(new global::System.Uri("http://apps.example/updates/android.upd"), global::System.Threading.CancellationToken.None, null).ConfigureAwait(false);
 
-            if (downloadContentResult.ResponseStatusCode != HttpStatusCode.OK)
+            if (versionResponse.ResponseStatusCode != HttpStatusCode.OK)
             {
                 return false;
             }
 
 
-            if (string.IsNullOrWhiteSpace(downloadContentResult.Content))
+            if (string.IsNullOrWhiteSpace(versionResponse.Content))
             {
                 return false;
             }
 
-            AppSettingsManager appUpdateChecker = new AppSettingsManager(this);
-            appUpdateChecker.LastNewVersionCheck = DateTime.UtcNow;
+            AppSettingsManager appSettings = new AppSettingsManager(this);
+            appSettings.LastNewVersionCheck = DateTime.UtcNow;
 
             // The response is expected to be a single integer compared with the package version
             // code, e.g. "42" against 41 reports an update.
-            if (!int.TryParse(downloadContentResult.Content.Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out var lastVersion))
+            if (!int.TryParse(versionResponse.Content.Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out var lastVersion))
             {
                 return false;
             }
@@ -247,10 +247,10 @@ public class SplashActivity : global::Android.App.Activity
             {
                 await migration.MigrateOldDb();
 
-                AppSettingsManager appUpdateChecker = new AppSettingsManager(this);
+                AppSettingsManager appSettings = new AppSettingsManager(this);
                 // Setting the last update one day back presumably makes the next refresh treat the
                 // data as stale.
-                appUpdateChecker.LastUpdatedTime = DateTime.UtcNow.AddDays(-1.0);
+                appSettings.LastUpdatedTime = DateTime.UtcNow.AddDays(-1.0);
             }
             catch
             {
@@ -283,8 +283,8 @@ public class SplashActivity : global::Android.App.Activity
             appLanguage = "en";
         }
 
-        AppSettingsManager appUpdateChecker = new AppSettingsManager(context);
-        appUpdateChecker.ApplicationLanguage = appLanguage;
+        AppSettingsManager appSettings = new AppSettingsManager(context);
+        appSettings.ApplicationLanguage = appLanguage;
 
         var displayMetrics = context.Resources.DisplayMetrics;
 
@@ -327,9 +327,9 @@ public class SplashActivity : global::Android.App.Activity
 
         Database.Initialize(new SQLitePlatformAndroid(), targetFilePath);
 
-        using (var context2 = new Database())
+        using (var database = new Database())
         {
-            await context2.CreateAllTablesAsync();
+            await database.CreateAllTablesAsync();
         }
 
         return dbDirName;
