@@ -151,7 +151,7 @@ namespace MySites.Android.ViewModels
                 _ =>
                 {
                     _context.NavigateTo(typeof(AppSettingsView));
-                    ((global::Android.App.Activity)_context).OverridePendingTransition(Resource.Animation.no_animation, Resource.Animation.fade_out);
+                    _context.OverridePendingTransition(Resource.Animation.no_animation, Resource.Animation.fade_out);
                 });
             #endregion
 
@@ -213,7 +213,7 @@ namespace MySites.Android.ViewModels
 
                 #region Команда перехода к странице с настройками сайта
                 this._siteSettingsCommand = new DelegateCommand(
-                    async b =>
+                    async _ =>
                     {
                         // The site is loaded from the database once, on first use, and then reused
                         // by later calls, including the favourites toggle.
@@ -560,7 +560,7 @@ namespace MySites.Android.ViewModels
             // this screen's loading state.
             this._entityDownloadStarted = (EventsManager.Instance.EntityDownloadStarted.Where(x => x.Entity == DownloadableEntity.RssFeed && x.FeedId == this._feed.Id).ObserveOn(System.Threading.SynchronizationContext.Current))
                 .Subscribe(
-                    b => 
+                    _ => 
                     {
                         this.IsLoading = true;
                     });
