@@ -73,7 +73,7 @@ namespace MySites.Android.ViewModels
 			_errorCallback = errorString =>
 			{
 				_context.ShowToast(errorString, ToastLength.Long);
-				((global::Android.App.Activity)_context).Finish();
+				_context.Finish();
 			};
 
 			_forumSettingsFolder = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), "ForumSettings");
@@ -114,9 +114,9 @@ namespace MySites.Android.ViewModels
 					await db.SetForumUnreadItemsCountAsync(siteEntity, 0);
 				}
 
-				foreach (var feedItem in Items)
+				foreach (var topic in Items)
 				{
-					feedItem.IsRead = true;
+					topic.IsRead = true;
 				}
 
 				_markAllAsReadCommand.RaiseCanExecuteChanged();
@@ -140,7 +140,7 @@ namespace MySites.Android.ViewModels
 				{
 					analytics.SendEvent("Список тем форума", "Обновление списка тем форума");
 				}
-				ReloadTopicsListAsync();
+				ReloadTopicsList();
 			});
 		}
 
@@ -167,7 +167,7 @@ namespace MySites.Android.ViewModels
 			_markAllAsReadCommand.RaiseCanExecuteChanged();
 		}
 
-		private void ReloadTopicsListAsync()
+		private void ReloadTopicsList()
 		{
 			// Pending page loads are cancelled first so their results are not added to the list
 			// being rebuilt.
@@ -246,7 +246,7 @@ namespace MySites.Android.ViewModels
 		private void InitEventListeners()
 		{
 			// Only settings changes for this forum's host trigger a reload.
-			_forumSettingsChanged = EventsManager.Instance.ForumSettingsChanged.Where(x => x == _forumFeed.FeedUrl.Host).Subscribe(x => ReloadTopicsListAsync());
+			_forumSettingsChanged = EventsManager.Instance.ForumSettingsChanged.Where(x => x == _forumFeed.FeedUrl.Host).Subscribe(x => ReloadTopicsList());
 			RegisterDisposable(_forumSettingsChanged);
 		}
 
@@ -366,7 +366,7 @@ namespace MySites.Android.ViewModels
 				_itemsChangedCallback();
 			}, null);
 
-			var task = LoadMoreItemsAsync();
+			LoadMoreItemsAsync();
 		}
 
 		private readonly ObservableCollection<ForumTopic> _items = new ObservableCollection<ForumTopic>();
