@@ -71,10 +71,6 @@ namespace MySites.Android.ViewModels
             _errorSendingMsgTryAgain = resources.GetString(Resource.String.PrivateMessageDetails_ErrorSendingMessageTryAgain);
             _sendingMsg = resources.GetString(Resource.String.PrivateMessageDetails_SendingMessage);
 
-            _isReceivedMessage = isReceivedMessage;
-            _messageSentCallback = messageSentCallback;
-            _messageDeletedCallback = messageDeletedCallback;
-
             // This command only applies to received messages that are still unread. Local state,
             // the database, the toggle and the event change only after the server returns HTTP
             // 200.
@@ -265,12 +261,12 @@ namespace MySites.Android.ViewModels
 
                 // The subject gets a reply counter: "Re[2]: Hi" becomes "Re[3]: Hi", "Re: Hi"
                 // (the first reply) becomes "Re[2]: Hi", and "Hi" becomes "Re: Hi".
-                var subjectRegex = new Regex(@"^Re\[(?<reply>\d+)\]:\s+(?<subj>.+)")
+                var subjectMatch = new Regex(@"^Re\[(?<reply>\d+)\]:\s+(?<subj>.+)")
                     .Match(Message.Subject);
-                if (subjectRegex.Success)
+                if (subjectMatch.Success)
                 {
-                    var replyNumber = Convert.ToInt32(subjectRegex.Groups["reply"].Value) + 1;
-                    var subject = subjectRegex.Groups["subj"].Value;
+                    var replyNumber = Convert.ToInt32(subjectMatch.Groups["reply"].Value) + 1;
+                    var subject = subjectMatch.Groups["subj"].Value;
                     newMessage.Subject = string.Format(CultureInfo.InvariantCulture, "Re[{0}]: {1}", replyNumber, subject);
                 }
                 else if (Message.Subject.StartsWith("Re:"))
