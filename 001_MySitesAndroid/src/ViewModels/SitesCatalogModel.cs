@@ -45,7 +45,7 @@ namespace MySites.Android.ViewModels
             this._catalogLanguages = new HashSet<CultureInfo>();
             // Medium density or lower gets ".hdpi" icons, anything higher ".xhdpi"; the suffix is
             // added to each category icon URL.
-            if ((int)global::Android.Content.Res.Resources.System.DisplayMetrics.DensityDpi <= (int)DisplayMetricsDensity.Medium)
+            if (global::Android.Content.Res.Resources.System.DisplayMetrics.DensityDpi <= DisplayMetricsDensity.Medium)
             {
                 this._iconsExtension = ".hdpi";
             }
@@ -115,12 +115,12 @@ namespace MySites.Android.ViewModels
             try
             {
                 this.IsLoading = true;
-                var cat = await HttpUtils.DownloadContent(new Uri(LanguagesUrl), this.CancellationTokenSource.Token);
-                if (cat.ResponseStatusCode == System.Net.HttpStatusCode.OK)
+                var languagesContent = await HttpUtils.DownloadContent(new Uri(LanguagesUrl), this.CancellationTokenSource.Token);
+                if (languagesContent.ResponseStatusCode == System.Net.HttpStatusCode.OK)
                 {
-                    if (cat.Content != null)
+                    if (languagesContent.Content != null)
                     {
-                        foreach (var language in cat.Content.Split(';').Where(x => !string.IsNullOrWhiteSpace(x)))
+                        foreach (var language in languagesContent.Content.Split(';').Where(x => !string.IsNullOrWhiteSpace(x)))
                         {
                             this._catalogLanguages.Add(new CultureInfo(language));
                         }
@@ -173,11 +173,11 @@ namespace MySites.Android.ViewModels
             var content = await HttpUtils.DownloadContent(new Uri(string.Format("{0}.{1}.json", MysitesUrl, this._defaultCatalogLang)), this.CancellationTokenSource.Token);
             if (content.ResponseStatusCode == System.Net.HttpStatusCode.OK)
             {
-                var categories = content.Content;
-                if (!string.IsNullOrWhiteSpace(categories))
+                var categoriesJson = content.Content;
+                if (!string.IsNullOrWhiteSpace(categoriesJson))
                 {
-                    var serializedCategories = JsonConvert.DeserializeObject<List<CatalogCategory>>(categories);
-                    foreach (var category in serializedCategories)
+                    var categories = JsonConvert.DeserializeObject<List<CatalogCategory>>(categoriesJson);
+                    foreach (var category in categories)
                     {
                         category.SetContext(this._context);
                         var iconUrl = category.CategoryIconUrl + this._iconsExtension;
@@ -186,9 +186,9 @@ namespace MySites.Android.ViewModels
                     }
 
                     this._items.Clear();
-                    foreach (var serializedCategory in serializedCategories)
+                    foreach (var category in categories)
                     {
-                        this._items.Add(serializedCategory);
+                        this._items.Add(category);
                     }
 
                     this.OnPropertyChanged("HasItems");
