@@ -195,8 +195,8 @@ namespace MySites.Android.ViewModels
                 }
             }
 
-            // This also runs during the command's own constructor phase, before the field may be
-            // set, hence the null check.
+            // Only InitList calls this, after the constructor has set the field, so the null check
+            // is just a safeguard.
             if (this._updateCatalogCommand != null)
             {
                 this._updateCatalogCommand.RaiseCanExecuteChanged();
