@@ -144,15 +144,15 @@ namespace MySites.Android.ViewModels
             {
                 if (disposing)
                 {
-                    var disposed = true;
+                    var dequeued = true;
 
                     // The queue is drained until empty, disposing each item once in registration
                     // order.
-                    while (disposed)
+                    while (dequeued)
                     {
                         IDisposable disposable;
-                        disposed = _registeredDisposables.TryDequeue(out disposable);
-                        if (disposed)
+                        dequeued = _registeredDisposables.TryDequeue(out disposable);
+                        if (dequeued)
                         {
                             disposable.Dispose();
                         }
