@@ -89,9 +89,9 @@ namespace MySites.Android.ViewModels {
 
 				if (itemsFromDb != null) {
 
-					foreach (var i in itemsFromDb) {
+					foreach (var favoritedItem in itemsFromDb) {
 
-						var itemModel = new FavoritedItemModel(_context, i.FaviconUrl, i);
+						var itemModel = new FavoritedItemModel(_context, favoritedItem.FaviconUrl, favoritedItem);
 
 						Items.Add(itemModel);
 
