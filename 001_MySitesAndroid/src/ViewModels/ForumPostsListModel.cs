@@ -86,12 +86,12 @@ namespace MySites.Android.ViewModels
 
             _openInBrowserCommand = new DelegateCommand(_ =>
             {
-                var uritoOpen = global::Android.Net.Uri.Parse(_forumsRequest.GetUrlForTopicPage(_forumTopic.TopicLink, _currentPage).ToString());
-                var intent = new Intent(Intent.ActionView, uritoOpen);
+                var uriToOpen = global::Android.Net.Uri.Parse(_forumsRequest.GetUrlForTopicPage(_forumTopic.TopicLink, _currentPage).ToString());
+                var intent = new Intent(Intent.ActionView, uriToOpen);
                 _context.StartActivity(intent);
-                using (var serv = new Analytics(Context))
+                using (var analytics = new Analytics(Context))
                 {
-                    serv.SendEvent("Список постов в теме форума", "Открытие страницы форума в браузере", _forumTopic.Host);
+                    analytics.SendEvent("Список постов в теме форума", "Открытие страницы форума в браузере", _forumTopic.Host);
                 }
             });
         }
@@ -106,9 +106,9 @@ namespace MySites.Android.ViewModels
 
             // The item list is copied with ToList before the loop, so the cleanup does not
             // enumerate the live collection.
-            foreach (var c in Items.Select(x => x.ParsedBlocks).ToList())
+            foreach (var parsedBlocks in Items.Select(x => x.ParsedBlocks).ToList())
             {
-                Utils.Html.HtmlToSpansConverter.CleanupImages(c);
+                Utils.Html.HtmlToSpansConverter.CleanupImages(parsedBlocks);
             }
         }
 
