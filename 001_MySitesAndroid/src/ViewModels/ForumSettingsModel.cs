@@ -122,10 +122,10 @@ namespace MySites.Android.ViewModels
                     return;
                 }
 
-                var comparer = new HashSet<int>(ignoredForums);
+                var ignoredForumsSet = new HashSet<int>(ignoredForums);
                 // The comparison ignores order and duplicates: {3,1} equals a loaded [1,3], and
                 // then no write happens.
-                if (comparer.SetEquals(_loadedIgnoredForumIds))
+                if (ignoredForumsSet.SetEquals(_loadedIgnoredForumIds))
                 {
                     return;
                 }
@@ -140,9 +140,9 @@ namespace MySites.Android.ViewModels
                 }
                 EventsManager.Instance.SendForumSettingsChanged(_forumFeed.FeedUrl.Host);
 
-                using (var serv = new Analytics(Context))
+                using (var analytics = new Analytics(Context))
                 {
-                    serv.SendEvent("Настройки форума", "Изменение списка игнорируемых разделов");
+                    analytics.SendEvent("Настройки форума", "Изменение списка игнорируемых разделов");
                 }
             }
             catch (IOException)
