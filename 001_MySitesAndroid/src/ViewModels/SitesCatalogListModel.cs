@@ -27,7 +27,7 @@ namespace MySites.Android.ViewModels
 			Items = new ObservableCollection<CategorySite>();
 			_catalogCategory = catalogCategory;
 
-			_newFeedUrlAdded = EventsManager.Instance.NewFeedUrlAdded.ObserveOn(SynchronizationContext.Current).Subscribe(url =>
+			_newFeedUrlAddedSubscription = EventsManager.Instance.NewFeedUrlAdded.ObserveOn(SynchronizationContext.Current).Subscribe(url =>
 			{
 				if (Items != null)
 				{
@@ -49,7 +49,7 @@ namespace MySites.Android.ViewModels
 					}
 				}
 			});
-			RegisterDisposable(_newFeedUrlAdded);
+			RegisterDisposable(_newFeedUrlAddedSubscription);
 
 			_addFeedCommand = new DelegateCommand(site =>
 			{
@@ -90,7 +90,7 @@ namespace MySites.Android.ViewModels
 
 		private readonly CatalogCategory _catalogCategory;
 
-		private readonly IDisposable _newFeedUrlAdded;
+		private readonly IDisposable _newFeedUrlAddedSubscription;
 
 		public ObservableCollection<CategorySite> Items { get; private set; }
 
@@ -168,7 +168,7 @@ namespace MySites.Android.ViewModels
 			{
 				if (disposing)
 				{
-					_newFeedUrlAdded.Dispose();
+					_newFeedUrlAddedSubscription.Dispose();
 				}
 
 				_disposed = true;
