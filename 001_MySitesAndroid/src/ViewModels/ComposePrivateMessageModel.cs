@@ -54,13 +54,13 @@ namespace MySites.Android.ViewModels {
 
 		async Task SendMessage()
 		{
-			var startDialog = new ProgressDialog(_context);
-			startDialog.SetCancelable(false);
-			startDialog.SetMessage(_sendingMsg);
+			var progressDialog = new ProgressDialog(_context);
+			progressDialog.SetCancelable(false);
+			progressDialog.SetMessage(_sendingMsg);
 			// The dialog cannot be dismissed by back or outside taps; the Cancel button cancels
 			// the pending request.
-			startDialog.SetButton((int)DialogButtonType.Negative, _cancelMsg, (sender, args) => { CancelAllTasks(); });
-			startDialog.Show();
+			progressDialog.SetButton((int)DialogButtonType.Negative, _cancelMsg, (sender, args) => { CancelAllTasks(); });
+			progressDialog.Show();
 
 			try
 			{
@@ -81,7 +81,7 @@ namespace MySites.Android.ViewModels {
 
 				// Closed before results are shown; the finally block dismisses it again for the
 				// cancel and error paths.
-				startDialog.Dismiss();
+				progressDialog.Dismiss();
 
 				// Only HTTP 200 counts as sent; any other status shows a toast.
 				if (response.HttpStatusCode == 200) {
@@ -114,7 +114,7 @@ namespace MySites.Android.ViewModels {
 			} catch (OperationCanceledException) {
 
 			} finally {
-				startDialog.Dismiss();
+				progressDialog.Dismiss();
 			}
 
 		}
