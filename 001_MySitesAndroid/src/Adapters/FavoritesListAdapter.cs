@@ -40,8 +40,8 @@ namespace MySites.Android.Adapters
         private readonly Subject<UpdateImgArgs> _updateBitmapSubject = new Subject<UpdateImgArgs>();
         private RelativeSizeSpan _relativeSizeSpan;
 
-        public FavoritesListAdapter(Context context, ObservableCollection<FavoritedItemModel> items, int feedItemsListItem, ListView listView, int screenWidth)
-            : base(context, items, feedItemsListItem,
+        public FavoritesListAdapter(Context context, ObservableCollection<FavoritedItemModel> items, int itemLayoutId, ListView listView, int screenWidth)
+            : base(context, items, itemLayoutId,
                 listView)
         {
             _screenWidth = screenWidth;
@@ -76,7 +76,7 @@ namespace MySites.Android.Adapters
 
             // This is null while the item's text has not been parsed yet. The null travels in the
             // image request and the consumer falls back to the model's value.
-            var parsedBlocks = (SpannableStringBuilder)_items[position].ParsedBlocks;
+            var parsedBlocks = _items[position].ParsedBlocks;
             ViewHolder holder;
             if (convertView == null)
             {
@@ -110,8 +110,8 @@ namespace MySites.Android.Adapters
             // Must come before UpdateViewHolder, because the name, title and date setters read
             // this span.
             holder.SetFontSizeSpan(_relativeSizeSpan);
-            var i = _items[position];
-            UpdateViewHolder(i, holder, position);
+            var item = _items[position];
+            UpdateViewHolder(item, holder, position);
             _updateBitmapSubject.OnNext(new UpdateImgArgs(holder, position, parsedBlocks));
             return convertView;
         }
@@ -143,9 +143,9 @@ namespace MySites.Android.Adapters
             UpdateViewHolder(item, viewHolder, index);
         }
 
-        private void CleanupFeedViewHolder(ViewHolder feeditemViewHolder)
+        private void CleanupFeedViewHolder(ViewHolder viewHolder)
         {
-            var block = _items.Where(x => x.Item.Id == feeditemViewHolder.ItemId)
+            var block = _items.Where(x => x.Item.Id == viewHolder.ItemId)
                 .Select(x => x.ParsedBlocks).FirstOrDefault();
             if (block != null)
             {
