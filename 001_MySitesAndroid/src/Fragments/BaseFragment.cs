@@ -120,7 +120,7 @@ namespace MySites.Android.Fragments
             {
                 return;
             }
-            var setId = _contextMenuViewsDictionary[v];
+            var menuId = _contextMenuViewsDictionary[v];
 
             var activity = Activity;
             if (activity == null)
@@ -128,12 +128,12 @@ namespace MySites.Android.Fragments
                 return;
             }
 
-            activity.MenuInflater.Inflate(setId, menu);
+            activity.MenuInflater.Inflate(menuId, menu);
             var itemPosition = ((AdapterView.AdapterContextMenuInfo)menuInfo).Position;
             var clickedView = (ListView)v;
             // The adapter item is the command parameter and title input; it is null when the list
             // has no adapter.
-            var itemClass = clickedView.Adapter?.GetItem(itemPosition).Cast<object>();
+            var adapterItem = clickedView.Adapter?.GetItem(itemPosition).Cast<object>();
 
             for (int i = 0; i < menu.Size(); i++)
             {
@@ -142,7 +142,7 @@ namespace MySites.Android.Fragments
                 if (_optionsMenuCommandsDictionary.ContainsKey(itemId))
                 {
                     var command = _optionsMenuCommandsDictionary[itemId];
-                    menuItem.SetEnabled(command.CanExecute(itemClass));
+                    menuItem.SetEnabled(command.CanExecute(adapterItem));
                 }
                 else
                 {
@@ -151,7 +151,7 @@ namespace MySites.Android.Fragments
                 }
                 if (_menuItemTitleGenerators.ContainsKey(itemId))
                 {
-                    menuItem.SetTitle(_menuItemTitleGenerators[itemId].Invoke(itemClass));
+                    menuItem.SetTitle(_menuItemTitleGenerators[itemId].Invoke(adapterItem));
                 }
             }
         }
@@ -169,10 +169,10 @@ namespace MySites.Android.Fragments
             if (_optionsMenuCommandsDictionary.ContainsKey(itemId))
             {
                 var command = _optionsMenuCommandsDictionary[itemId];
-                var itemClass = clickedView.Adapter?.GetItem(info.Position).Cast<object>();
-                if (command.CanExecute(itemClass))
+                var adapterItem = clickedView.Adapter?.GetItem(info.Position).Cast<object>();
+                if (command.CanExecute(adapterItem))
                 {
-                    command.Execute(itemClass);
+                    command.Execute(adapterItem);
                     return true;
                 }
             }
