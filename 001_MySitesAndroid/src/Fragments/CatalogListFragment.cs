@@ -162,9 +162,9 @@ namespace MySites.Android.Fragments
             }
             catch (Exception e)
             {
-                using (var ms = new Services.Analytics(global::Android.App.Application.Context))
+                using (var analytics = new Services.Analytics(global::Android.App.Application.Context))
                 {
-                    ms.SendException(e, false, "adapter");
+                    analytics.SendException(e, false, "adapter");
 
                     var str = $@"_mainActivity is null = {_mainActivity == null}\n
                            Viewmodel is null = {_viewModel == null}\n
@@ -172,7 +172,7 @@ namespace MySites.Android.Fragments
                            Listview is null = {_listView == null}\n
                            Items count = {_viewModel?.Items?.Count}";
 
-                    ms.SendEvent("error", "CatalogCategoriesAdapter creation fail", str);
+                    analytics.SendEvent("error", "CatalogCategoriesAdapter creation fail", str);
                 }
             }
         }
@@ -195,10 +195,10 @@ namespace MySites.Android.Fragments
 
         private void SetCatalogTextViewTitle()
         {
-            var ss = new SpannableString(_catalogStr + " " + _viewModel.SelectedCatalog);
+            var title = new SpannableString(_catalogStr + " " + _viewModel.SelectedCatalog);
             // The whole label, prefix and catalog name, is underlined.
-            ss.SetSpan(new UnderlineSpan(), 0, ss.Length(), 0);
-            _languagesTextView.TextFormatted = ss;
+            title.SetSpan(new UnderlineSpan(), 0, title.Length(), 0);
+            _languagesTextView.TextFormatted = title;
         }
 
         /// <summary>
