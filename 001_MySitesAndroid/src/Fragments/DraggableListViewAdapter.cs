@@ -51,7 +51,7 @@ namespace MySites.Android.Fragments
                                         // because an empty list has nothing to show.
                                         if (Count == 0)
                                         {
-                                            ((FragmentActivity)((BaseActivity)context)).SupportFragmentManager.PopBackStack();
+                                            ((BaseActivity)context).SupportFragmentManager.PopBackStack();
                                         }
                                     }
                                 },
@@ -119,9 +119,9 @@ namespace MySites.Android.Fragments
         #region IDraggableListAdapter methods
         public void SwapItems(int indexOne, int indexTwo)
         {
-            var view = _items[indexOne];
+            var item = _items[indexOne];
             _items[indexOne] = _items[indexTwo];
-            _items[indexTwo] = view;
+            _items[indexTwo] = item;
             // The dragged row is now at indexTwo, so that is the row kept invisible.
             MobileCellPosition = indexTwo;
             this.NotifyDataSetChanged();
