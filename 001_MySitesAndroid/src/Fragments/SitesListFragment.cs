@@ -468,7 +468,7 @@ namespace MySites.Android.Fragments
             this._swipeRefreshLayout.SetOnRefreshListener(
                 new SwipeRefreshListener(() =>
                 {
-                    // Don't allow refreshing content when was executed at least one edit sites command
+                    // Don't allow refreshing content while loading or when the list is empty
                     if (this._updateSitesCommand.CanExecute(null))
                     {
                         this._updateSitesCommand.Execute(null);
@@ -538,18 +538,18 @@ namespace MySites.Android.Fragments
 
             this._isLoadingObserver = this._viewModel.OnPropertyChanges(x => x.IsLoading).Subscribe(this.ShowLoader);
 
-            int itemViewType = Resource.Layout.listview_sites_item;
+            int itemLayoutId = Resource.Layout.listview_sites_item;
             // API level 11 and later use the native item layout; older versions use the fallback
             // layout.
-            if ((int)Build.VERSION.SdkInt >= 11)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Honeycomb)
             {
-                itemViewType = Resource.Layout.listview_sites_item_native;
+                itemLayoutId = Resource.Layout.listview_sites_item_native;
             }
 
             try
             {
                 this._adapter = new SitesListViewAdapter(
-                    this._mainActivity, this._viewModel.Items, itemViewType, this._listView);
+                    this._mainActivity, this._viewModel.Items, itemLayoutId, this._listView);
                 this._listView.Adapter = this._adapter;
                 this._viewModel.InitEventListeners();
 
@@ -574,12 +574,12 @@ namespace MySites.Android.Fragments
                 // Adapter creation failures are reported rather than rethrown, because an
                 // exception escaping an async void method would crash the process. The report
                 // includes the null state of each dependency.
-                using (var _analytics = new Analytics(global::Android.App.Application.Context))
+                using (var analytics = new Analytics(global::Android.App.Application.Context))
                 {
-                    _analytics.SendException(e, false, "adapter");
+                    analytics.SendException(e, false, "adapter");
                     string msg = string.Format("_mainActivity is null = {0}\\n\r\n                           Viewmodel is null = {1}\\n\r\n                           Items is null = {2}\\n\r\n                           Listview is null = {3}\\n\r\n                           Items count = {4}",
                         _mainActivity == null, _viewModel == null, _viewModel?.Items == null, _listView == null, _viewModel?.Items?.Count);
-                    _analytics.SendEvent("error", "SitesListViewAdapter creation fail", msg);
+                    analytics.SendEvent("error", "SitesListViewAdapter creation fail", msg);
                 }
             }
         }
@@ -812,9 +812,9 @@ namespace MySites.Android.Fragments
                         DownloadNewEntriesManager.Instance.AddEntityToUpdate(site).ConfigureAwait(false);
                     }
 
-                    using (var analitycs = new Analytics(this._mainActivity))
+                    using (var analytics = new Analytics(this._mainActivity))
                     {
-                        analitycs.SendEvent("Список сайтов", "Загрузка новых записей сайтов");
+                        analytics.SendEvent("Список сайтов", "Загрузка новых записей сайтов");
                     }
                 },
                 _ => (this._viewModel != null && this._viewModel.Items != null && this._viewModel.Items.Count > 0 && !this._viewModel.IsLoading));
@@ -850,7 +850,7 @@ namespace MySites.Android.Fragments
             this.RegisterCommandForMenuItem(Resource.Id.appsettings, this._appSettingsCommand);
         }
 
-        private void ShowHeader(bool x)
+        private void ShowHeader(bool visible)
         {
             // The combined news header is hidden whenever there is only one site or none, even if
             // the view model marks it as visible.
@@ -860,24 +860,24 @@ namespace MySites.Android.Fragments
                 this._listViewHeader.Visibility = ViewStates.Gone;
                 return;
             }
-            this._headerSeparator.Visibility = x ? ViewStates.Visible : ViewStates.Gone;
-            this._listViewHeader.Visibility = x ? ViewStates.Visible : ViewStates.Gone;
+            this._headerSeparator.Visibility = visible ? ViewStates.Visible : ViewStates.Gone;
+            this._listViewHeader.Visibility = visible ? ViewStates.Visible : ViewStates.Gone;
         }
 
-        private void ShowNewEntriesCount(int x)
+        private void ShowNewEntriesCount(int count)
         {
             // The count is shown as it is, including 0, unlike the per-site badge.
-            this._groupedNewsCount.Text = x.ToString(CultureInfo.InvariantCulture);
+            this._groupedNewsCount.Text = count.ToString(CultureInfo.InvariantCulture);
         }
 
-        private void ShowLoader(bool x)
+        private void ShowLoader(bool isLoading)
         {
             // The header cannot be tapped while loading. The command availability and the refresh
             // spinner follow IsLoading.
-            this._listViewHeader.Enabled = !x;
+            this._listViewHeader.Enabled = !isLoading;
             this._updateSitesCommand.RaiseCanExecuteChanged();
             this._manageSitesListCommand.RaiseCanExecuteChanged();
-            this._swipeRefreshLayout.Refreshing = x;
+            this._swipeRefreshLayout.Refreshing = isLoading;
         }
     }
 }
