@@ -50,9 +50,9 @@ namespace MySites.Android.Services
             // The semaphore makes the database reads in GetFeedsList run one at a time.
             _semaphoreSlim = new SemaphoreSlim(1);
 
-            var anyOtherFileUpdated = false;
+            var anyFeedUpdated = false;
 
-            var privateMessagesfound = false;
+            var privateMessagesFound = false;
 
             _appSettingsManager = new AppSettingsManager(context);
 
@@ -63,12 +63,12 @@ namespace MySites.Android.Services
                 {
                     // InitDb must run before DatabaseMigration and new Database(), because it sets
                     // the database path they read.
-                    var intentResult = await InitDb(context);
+                    await InitDb(context);
 
-                    var cmc = new DatabaseMigration(context, Database.SqLiteConnectionString.DatabasePath);
+                    var databaseMigration = new DatabaseMigration(context, Database.SqLiteConnectionString.DatabasePath);
 
                     // While an old database file exists, no download runs in this pass.
-                    if (!cmc.IsOldDbExists())
+                    if (!databaseMigration.IsOldDbExists())
                     {
                         _db = new Database();
 
@@ -106,17 +106,17 @@ namespace MySites.Android.Services
 
                         // Sites with private messages come first, then sites with notifications
                         // on. The feed list is built in that order.
-                        var sitesWithPrivateMessagesList = sitesList.OrderByDescending(x => x.HasPrivateMessages).ThenByDescending(x => x.ShowNotificationsOnNewItems).ToList();
+                        var sortedSitesList = sitesList.OrderByDescending(x => x.HasPrivateMessages).ThenByDescending(x => x.ShowNotificationsOnNewItems).ToList();
 
-                        var sitesListWithNotification = sitesWithPrivateMessagesList.Where(x => x.ShowNotificationsOnNewItems).Select(x => x.Id).ToList();
+                        var sitesListWithNotification = sortedSitesList.Where(x => x.ShowNotificationsOnNewItems).Select(x => x.Id).ToList();
 
-                        var sitesListWithPrivateMessages = sitesWithPrivateMessagesList.Where(x => x.HasPrivateMessages).Select(x => x.Id).ToList();
+                        var sitesListWithPrivateMessages = sortedSitesList.Where(x => x.HasPrivateMessages).Select(x => x.Id).ToList();
 
                         var cancellationTokenSource = new CancellationTokenSource();
 
                         var feedsList = new List<FeedInfo>();
 
-                        foreach (var site in sitesWithPrivateMessagesList)
+                        foreach (var site in sortedSitesList)
                         {
                             if (site.HasPrivateMessages)
                             {
@@ -151,7 +151,7 @@ namespace MySites.Android.Services
                                         // First throws if the site is missing. Each FeedInfo here
                                         // was built from this same list, so the site is always
                                         // found.
-                                        var forumSite = sitesWithPrivateMessagesList.First(x => x.Id == currentFeed.SiteId);
+                                        var forumSite = sortedSitesList.First(x => x.Id == currentFeed.SiteId);
 
                                         downloadTasks.Add(DownloadNewForumItemsCount(context, forumSite, cancellationTokenSource.Token));
 
@@ -159,7 +159,7 @@ namespace MySites.Android.Services
 
                                     case ModuleType.PrivateMessages:
 
-                                        var pmSite = sitesWithPrivateMessagesList.First(x => x.Id == currentFeed.SiteId);
+                                        var pmSite = sortedSitesList.First(x => x.Id == currentFeed.SiteId);
 
                                         downloadTasks.Add(DownloadNewPrivateMessages(context, pmSite, cancellationTokenSource.Token));
 
@@ -190,21 +190,21 @@ namespace MySites.Android.Services
 
                             // The flags only go from false to true. One found result is enough for
                             // the notification in finally.
-                            if (!anyOtherFileUpdated)
+                            if (!anyFeedUpdated)
                             {
                                 // Only sites with ShowNotificationsOnNewItems count toward the
                                 // new-entries notification.
                                 if (completedTasksResults.Any(completedTasksResult => completedTasksResult.ModuleType != ModuleType.PrivateMessages && completedTasksResult.NewItemsCount > 0 && sitesListWithNotification.Contains(completedTasksResult.SiteId)))
                                 {
-                                    anyOtherFileUpdated = true;
+                                    anyFeedUpdated = true;
                                 }
                             }
 
-                            if (!privateMessagesfound)
+                            if (!privateMessagesFound)
                             {
                                 if (completedTasksResults.Any(completedTasksResult => completedTasksResult.ModuleType == ModuleType.PrivateMessages && completedTasksResult.NewItemsCount > 0 && sitesListWithPrivateMessages.Contains(completedTasksResult.SiteId)))
                                 {
-                                    privateMessagesfound = true;
+                                    privateMessagesFound = true;
                                 }
                             }
 
@@ -243,14 +243,14 @@ namespace MySites.Android.Services
                     // Notify type of updates in the background
                     var canShowNotifications = CanShowNotifications();
 
-                    if (anyOtherFileUpdated && canShowNotifications)
+                    if (anyFeedUpdated && canShowNotifications)
                     {
                         // Ids 0 and 1 keep one entries notification and one messages notification.
                         // Each replaces its previous one.
                         ShowToastNotification(context, _newEntriesFound, 0);
                     }
 
-                    if (privateMessagesfound && canShowNotifications)
+                    if (privateMessagesFound && canShowNotifications)
                     {
                         ShowToastNotification(context, _newMessagesFound, 1);
                     }
@@ -543,20 +543,18 @@ namespace MySites.Android.Services
 
                     rssFeedItem.SiteId = siteId;
 
-                    rssFeedItem.ModuleType = moduleType;
-
                     itemsToSave.Add(rssFeedItem);
                 }
             }
 
             if (itemsToSave.Count > 0)
             {
-                var savedCount = await _db!.SaveRssFeedItemsAsync(itemsToSave);
+                await _db!.SaveRssFeedItemsAsync(itemsToSave);
             }
 
             // Trimming to numberOfEntriesToKeep runs even when nothing was saved. It keeps the
             // stored item count per feed within the setting.
-            var remLevedEntriesResult = await _db!.RemoveOldRssItemsForFeedAsync(dummyFeed, numberOfEntriesToKeep);
+            var removedEntriesResult = await _db!.RemoveOldRssItemsForFeedAsync(dummyFeed, numberOfEntriesToKeep);
 
             int existentItemsCount = 0;
 
@@ -565,7 +563,7 @@ namespace MySites.Android.Services
             foreach (var rssFeedItem in itemsToSave)
             {
                 // This check relies on the save having put database ids into rssFeedItem.Id.
-                if (remLevedEntriesResult != null && remLevedEntriesResult.KeptEntriesIds.Contains(rssFeedItem.Id))
+                if (removedEntriesResult != null && removedEntriesResult.KeptEntriesIds.Contains(rssFeedItem.Id))
                 {
                     existentItemsCount++;
                 }
@@ -621,7 +619,7 @@ namespace MySites.Android.Services
                 {
                     foreach (var privateMessage in allMessagesResult.ResponseObject)
                     {
-                        // A message with status Unknown is taken as unread. Any known status marks
+                        // Only status ReceivedNotRead is taken as unread. Any other status marks
                         // it read.
                         privateMessage.IsRead = privateMessage.MessageStatus != MessageStatus.ReceivedNotRead;
 
