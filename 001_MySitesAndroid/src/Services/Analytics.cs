@@ -66,11 +66,11 @@ namespace MySites.Android.Services
                     Stack trace: {exceptionToSend.StackTrace}";
             }
 
-            var newException = new HitBuilders.ExceptionBuilder()
+            var exceptionHit = new HitBuilders.ExceptionBuilder()
             .SetFatal(isFatal)
             .SetDescription(exceptionDetail)
             .Build();
-            _tracker.Send(newException);
+            _tracker.Send(exceptionHit);
         }
 
         private void Dispose(bool disposing)
