@@ -44,7 +44,7 @@ namespace MySites.Android.Services
                 if (completedTask != iconBytesTask) return null;
                 var iconBytes = await iconBytesTask;
                 if (iconBytes == null || iconBytes.Length == 0) return null;
-                var rawPXsPerView = IconsCacheService.Instance.GetRawPixelsPerView();
+                var rawPixelsPerView = IconsCacheService.Instance.GetRawPixelsPerView();
                 using (var opts = new BitmapFactory.Options { InScaled = false, InDensity = 160, InTargetDensity = 160 })
                 {
                     // Decoding first means bytes that are not an image are never written to the
@@ -60,7 +60,7 @@ namespace MySites.Android.Services
                         await IconsCacheService.Instance.SaveIconToCacheAsync(iconUrl, stream).ConfigureAwait(false);
                         // Example: size 32 with 1.5 raw pixels per view pixel gives a 48 px
                         // square; the fractional part is truncated.
-                        var pxSize = (int)(size * rawPXsPerView);
+                        var pxSize = (int)(size * rawPixelsPerView);
                         var resizedImage = Bitmap.CreateScaledBitmap(image, pxSize, pxSize, true);
                         // CreateScaledBitmap can return the source bitmap itself when no scaling
                         // is needed, and it must not be recycled then.
