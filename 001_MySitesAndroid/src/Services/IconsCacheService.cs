@@ -135,10 +135,10 @@ namespace MySites.Android.Services
                 using (var icoFileStream = File.Create(Path.Combine(_faviconsFolder, fileName), 2048))
                 {
                     var buf = new byte[2048];
-                    int bytesread;
-                    while ((bytesread = await imageContentStream.ReadAsync(buf, 0, 2048)) > 0)
+                    int bytesRead;
+                    while ((bytesRead = await imageContentStream.ReadAsync(buf, 0, 2048)) > 0)
                     {
-                        await icoFileStream.WriteAsync(buf, 0, bytesread);
+                        await icoFileStream.WriteAsync(buf, 0, bytesRead);
                     }
                 }
             }
