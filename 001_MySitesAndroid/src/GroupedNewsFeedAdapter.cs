@@ -189,9 +189,7 @@ namespace MySites.Android
                     // The cached blocks are looked up as position minus the number of private
                     // messages, which assumes every message comes before all stories in the flat
                     // list.
-                    var count = _pmItems.Count;
-                    var feedModels = _feedItems;
-                    parsedBlocks = feedModels[position - count].ParsedBlocks;
+                    parsedBlocks = _feedItems[position - _pmItems.Count].ParsedBlocks;
                     holder = (FeedViewHolder) convertView.Tag;
                     // The holder now shows a different row, so its pending work is cancelled and
                     // images in the blocks it showed are cleaned up before it is rebound.
