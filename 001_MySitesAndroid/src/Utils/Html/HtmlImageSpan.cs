@@ -48,18 +48,18 @@ namespace MySites.Android.Utils.Html
 
         public override int GetSize(Paint paint, Java.Lang.ICharSequence text, int start, int end, Paint.FontMetricsInt fm)
         {
-            Rect b = GetResizedDrawableBounds();
+            Rect bounds = GetResizedDrawableBounds();
 
             if (fm != null)
             {
                 // Image sits on the baseline, so its full height is placed above it as ascent.
-                fm.Ascent = -b.Bottom;
+                fm.Ascent = -bounds.Bottom;
                 fm.Descent = 0;
                 fm.Top = fm.Ascent;
                 fm.Bottom = 0;
             }
             // Width is the right edge because bounds always start at zero.
-            return b.Right;
+            return bounds.Right;
         }
 
         Rect GetResizedDrawableBounds()
@@ -128,11 +128,11 @@ namespace MySites.Android.Utils.Html
                     // finalization.
                     if (_drawable != null)
                     {
-                        Bitmap btm = _drawable.Bitmap;
-                        if (btm != null)
+                        Bitmap bitmap = _drawable.Bitmap;
+                        if (bitmap != null)
                         {
-                            btm.Recycle();
-                            btm.Dispose();
+                            bitmap.Recycle();
+                            bitmap.Dispose();
                         }
                         _drawable.Dispose();
                         // Cleared so Draw and GetSize treat the span as empty afterwards.
