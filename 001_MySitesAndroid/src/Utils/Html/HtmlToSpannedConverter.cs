@@ -173,8 +173,8 @@ namespace MySites.Android.Utils.Html
 					if (c == ' ' || c == '\n' || c == '\r' || c == '\t')
 					{
 						var length = _spannableStringBuilder.Length();
-						var pred = sb.Length > 0 ? sb[sb.Length - 1] : length > 0 ? _spannableStringBuilder.CharAt(length - 1) : '\n';
-						if (pred != ' ' && pred != '\n')
+						var previous = sb.Length > 0 ? sb[sb.Length - 1] : length > 0 ? _spannableStringBuilder.CharAt(length - 1) : '\n';
+						if (previous != ' ' && previous != '\n')
 						{
 							sb.Append(' ');
 						}
