@@ -69,21 +69,21 @@ namespace MySites.Android.Utils.Html
 		/// DownloadableImage for a bitmap taken from the cache or downloaded. Cancellation stops
 		/// the work between steps and leaves the spans already replaced in place.
 		/// </summary>
-		public static async System.Threading.Tasks.Task DownloadImages(SpannableStringBuilder spannable, Action<ISpannable> imageDownloadedCallback, System.Threading.CancellationTokenSource token, bool useMemoryCache = false, bool forPreviewItem = false)
+		public static async System.Threading.Tasks.Task DownloadImages(SpannableStringBuilder spannable, Action<ISpannable> imageDownloadedCallback, System.Threading.CancellationTokenSource tokenSource, bool useMemoryCache = false, bool forPreviewItem = false)
 		{
 			// While the downloader is paused, nothing is resolved or fetched.
 			if (ImagesDownloader.Instance.Paused) return;
 
-			var videosImages = spannable.GetSpans(0, spannable.Length(), Java.Lang.Class.FromType(typeof(HtmlToSpannedConverter.VideoSpan)));
-			foreach (var videoImg in videosImages.ToList())
+			var videoSpans = spannable.GetSpans(0, spannable.Length(), Java.Lang.Class.FromType(typeof(HtmlToSpannedConverter.VideoSpan)));
+			foreach (var videoSpan in videoSpans.ToList())
 			{
-				if (token.IsCancellationRequested) return;
+				if (tokenSource.IsCancellationRequested) return;
 
-				var downloadableVideoInfo = (HtmlToSpannedConverter.VideoSpan)videoImg;
+				var downloadableVideoInfo = (HtmlToSpannedConverter.VideoSpan)videoSpan;
 
 				var videoSpanPos = spannable.GetSpanStart(downloadableVideoInfo);
 
-				var res = await HttpUtils.DownloadContent(downloadableVideoInfo.JsonUri, token.Token, null);
+				var res = await HttpUtils.DownloadContent(downloadableVideoInfo.JsonUri, tokenSource.Token, null);
 
 				if (res.ResponseStatusCode == System.Net.HttpStatusCode.OK)
 				{
@@ -143,15 +143,15 @@ namespace MySites.Android.Utils.Html
 
 			// Image spans are collected only after the video loop, so the thumbnail placeholders
 			// inserted there are downloaded too.
-			var img2 = spannable.GetSpans(0, spannable.Length(), Java.Lang.Class.FromType(typeof (DownloadableImage)));
+			var imageSpans = spannable.GetSpans(0, spannable.Length(), Java.Lang.Class.FromType(typeof (DownloadableImage)));
 
-			var spansCount = img2.Length;
+			var spansCount = imageSpans.Length;
 
-			foreach (var i in img2.ToList())
+			foreach (var span in imageSpans.ToList())
 			{
-				if (token.IsCancellationRequested) return;
+				if (tokenSource.IsCancellationRequested) return;
 
-				var downloadableImage = (DownloadableImage)i;
+				var downloadableImage = (DownloadableImage)span;
 
 				// Preview items only fetch images whose span starts within the first 192
 				// characters. This matches the default preview length in DownloadForPreview.
@@ -161,9 +161,9 @@ namespace MySites.Android.Utils.Html
 				}
 
 				var bm = await ImagesDownloader.Instance.TryGetImageFromCache(downloadableImage.ImageUri,
-							   downloadableImage.MaxImagesWidth, downloadableImage.DesiredWidth, token.Token, useMemoryCache);
+							   downloadableImage.MaxImagesWidth, downloadableImage.DesiredWidth, tokenSource.Token, useMemoryCache);
 
-				if (token.IsCancellationRequested)
+				if (tokenSource.IsCancellationRequested)
 				{
 					return;
 				}
@@ -199,7 +199,7 @@ namespace MySites.Android.Utils.Html
 					var downloadedImage = await ImagesDownloader.Instance.DownloadImage(downloadableImage.ImageUri,
 										  downloadableImage.MaxImagesWidth, downloadableImage.DesiredWidth, useMemoryCache);
 
-					if (token.IsCancellationRequested)
+					if (tokenSource.IsCancellationRequested)
 					{
 						return;
 					}
@@ -247,12 +247,12 @@ namespace MySites.Android.Utils.Html
 			// Clamps the range to the text length so that GetSpans never reads past the end.
 			var previewMaxLength = spanLength >= prevMaxLength ? prevMaxLength : spanLength;
 
-			var videosImages = spannable.GetSpans(0, previewMaxLength, Java.Lang.Class.FromType(typeof(HtmlToSpannedConverter.VideoSpan)));
-			foreach (var videoImg in videosImages.ToList())
+			var videoSpans = spannable.GetSpans(0, previewMaxLength, Java.Lang.Class.FromType(typeof(HtmlToSpannedConverter.VideoSpan)));
+			foreach (var videoSpan in videoSpans.ToList())
 			{
 				if (token.IsCancellationRequested) return;
 
-				var downloadableVideoInfo = (HtmlToSpannedConverter.VideoSpan)videoImg;
+				var downloadableVideoInfo = (HtmlToSpannedConverter.VideoSpan)videoSpan;
 
 				var videoSpanPos = spannable.GetSpanStart(downloadableVideoInfo);
 
@@ -322,13 +322,13 @@ namespace MySites.Android.Utils.Html
 				}
 			}
 
-			var img2 = spannable.GetSpans(0, previewMaxLength, Java.Lang.Class.FromType(typeof(DownloadableImage)));
+			var imageSpans = spannable.GetSpans(0, previewMaxLength, Java.Lang.Class.FromType(typeof(DownloadableImage)));
 
-			var spansCount = img2.Length;
+			var spansCount = imageSpans.Length;
 
-			foreach (var i in img2)
+			foreach (var span in imageSpans)
 			{
-				var downloadableImage = (DownloadableImage)i;
+				var downloadableImage = (DownloadableImage)span;
 
 				Bitmap bm = null;
 
@@ -485,24 +485,24 @@ namespace MySites.Android.Utils.Html
 				// own line; for example "text ␣img" becomes "text\n ␣img\n".
 				if (_lastParsedNode != null && _lastParsedNode.Name == "img")
 				{
-					var r = _spannableStringBuilder.GetSpans(0, _spannableStringBuilder.Length(), Java.Lang.Class.FromType(typeof(DownloadableImage)));
-					JavaObject img = r.LastOrDefault();
-					int afterImgPos;
+					var imageSpans = _spannableStringBuilder.GetSpans(0, _spannableStringBuilder.Length(), Java.Lang.Class.FromType(typeof(DownloadableImage)));
+					JavaObject img = imageSpans.LastOrDefault();
+					int imageStart;
 					if (img != null &&
-						(afterImgPos = _spannableStringBuilder.GetSpanStart(img)) > 0 &&
-						_spannableStringBuilder.CharAt(afterImgPos - 1) == ' ')
+						(imageStart = _spannableStringBuilder.GetSpanStart(img)) > 0 &&
+						_spannableStringBuilder.CharAt(imageStart - 1) == ' ')
 					{
-						_spannableStringBuilder.Replace(afterImgPos - 1, afterImgPos - 1, "\n");
+						_spannableStringBuilder.Replace(imageStart - 1, imageStart - 1, "\n");
 						_spannableStringBuilder.Append("\n");
 					}
 				}
 
-				Java.Lang.Object[] obj = _spannableStringBuilder.GetSpans(0, _spannableStringBuilder.Length(),
+				Java.Lang.Object[] paragraphSpans = _spannableStringBuilder.GetSpans(0, _spannableStringBuilder.Length(),
 					Java.Lang.Class.FromType(typeof(IParagraphStyle)));
-				for (int i = 0; i < obj.Length; i++)
+				for (int i = 0; i < paragraphSpans.Length; i++)
 				{
-					int where = _spannableStringBuilder.GetSpanStart(obj[i]);
-					int end = _spannableStringBuilder.GetSpanEnd(obj[i]);
+					int where = _spannableStringBuilder.GetSpanStart(paragraphSpans[i]);
+					int end = _spannableStringBuilder.GetSpanEnd(paragraphSpans[i]);
 					if (where >= 0 && end >= 0 && end >= where)
 					{
 						// A paragraph span ending in two newlines is shortened by one, so it stops
@@ -515,11 +515,11 @@ namespace MySites.Android.Utils.Html
 						}
 						if (end == where)
 						{
-							_spannableStringBuilder.RemoveSpan(obj[i]);
+							_spannableStringBuilder.RemoveSpan(paragraphSpans[i]);
 						}
 						else
 						{
-							_spannableStringBuilder.SetSpan(obj[i], where, end, SpanTypes.Paragraph);
+							_spannableStringBuilder.SetSpan(paragraphSpans[i], where, end, SpanTypes.Paragraph);
 						}
 					}
 				}
@@ -880,10 +880,10 @@ namespace MySites.Android.Utils.Html
 						break;
 					case VideoType.Youtube:
 						var regex = new Regex(@"(?<=(?:v|i)=)[^&\?\n]+|(?<=(?:v|i)\/)[^&\?\n]+|(?<=embed\/)[^&\?\n]+|(?<=\u200C\u200B(?:v|i)=)[^&\?\n]+|(?<=youtu.be\/)[^&\?\n]+");
-						var mat = regex.Match(src);
-						if (mat.Success)
+						var match = regex.Match(src);
+						if (match.Success)
 						{
-							youtubeVideoId = mat.Groups[0].Value;
+							youtubeVideoId = match.Groups[0].Value;
 							jsonUri = new Uri("http://www.youtube.com/oembed?url=http%3A//www.youtube.com/watch?v=" + youtubeVideoId + "&format=json");
 						}
 						break;
@@ -961,8 +961,7 @@ namespace MySites.Android.Utils.Html
 				{
 					return null;
 				}
-				JavaObject result = objs[objs.Length - 1];
-				return result;
+				return objs[objs.Length - 1];
 			}
 
 			/// <summary>
