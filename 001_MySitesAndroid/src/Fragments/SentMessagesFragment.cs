@@ -71,15 +71,15 @@ namespace MySites.Android.Fragments
 			{
 				// The failure is reported and not rethrown. The view is still returned, possibly
 				// with no adapter, context menu or click handler.
-				using (var loggingService = new Analytics(global::Android.App.Application.Context))
+				using (var analytics = new Analytics(global::Android.App.Application.Context))
 				{
-					loggingService.SendException(ex, false, "adapter");
+					analytics.SendException(ex, false, "adapter");
 					var description = $@"Activity is null = {Activity == null}\n
                            Viewmodel is null = {_model == null}\n
                            Items is null = {_model?.SentMessages == null}\n
                            Listview is null = {_listView == null}\n
                            Items count = {_model?.SentMessages?.Count}";
-					loggingService.SendEvent("error", "SentMessagesAdapter creation fail", description);
+					analytics.SendEvent("error", "SentMessagesAdapter creation fail", description);
 				}
 			}
 			return view;

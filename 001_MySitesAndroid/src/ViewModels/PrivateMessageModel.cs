@@ -100,9 +100,9 @@ namespace MySites.Android.ViewModels
                         ChangeMessageReadStatusCommand.RaiseCanExecuteChanged();
                         EventsManager.Instance.SendPrivateMessageReadStatusChanged(Message);
 
-                        using (var serv = new Analytics(Context))
+                        using (var analytics = new Analytics(Context))
                         {
-                            serv.SendEvent("Личное сообщение", "Пометка сообщения прочитанным");
+                            analytics.SendEvent("Личное сообщение", "Пометка сообщения прочитанным");
                         }
                     }
                 }
@@ -142,9 +142,9 @@ namespace MySites.Android.ViewModels
                         ChangeMessageReadStatusCommand.RaiseCanExecuteChanged();
                         EventsManager.Instance.SendPrivateMessageReadStatusChanged(Message);
 
-                        using (var serv = new Analytics(Context))
+                        using (var analytics = new Analytics(Context))
                         {
-                            serv.SendEvent("Личное сообщение", "Пометка сообщения непрочитанным");
+                            analytics.SendEvent("Личное сообщение", "Пометка сообщения непрочитанным");
                         }
                     }
                 }
@@ -192,9 +192,9 @@ namespace MySites.Android.ViewModels
                             {
                                 analyticsAction = "Удаление принятого личного сообщения";
                             }
-                            using (var serv = new Analytics(Context))
+                            using (var analytics = new Analytics(Context))
                             {
-                                serv.SendEvent("Личное сообщение", analyticsAction);
+                                analytics.SendEvent("Личное сообщение", analyticsAction);
                             }
                             if (_messageDeletedCallback != null)
                             {
@@ -208,9 +208,9 @@ namespace MySites.Android.ViewModels
                             var msg = pmRequestResult.ErrorResponse != null
                                 ? string.Format(_errorDeletingMsg, pmRequestResult.ErrorResponse.Message)
                                 : string.Format(_errorDeletingMsgTryAgain, pmRequestResult.HttpStatusCode);
-                            using (var serv = new Analytics(Context))
+                            using (var analytics = new Analytics(Context))
                             {
-                                serv.SendEvent("Личное сообщение", msg, _site.HostName);
+                                analytics.SendEvent("Личное сообщение", msg, _site.HostName);
                             }
                             _context.ShowToast(msg, ToastLength.Long);
                         }
@@ -236,14 +236,14 @@ namespace MySites.Android.ViewModels
         /// </summary>
         private async Task SendReply()
         {
-            var startDialog = new ProgressDialog(_context);
-            startDialog.SetCancelable(false);
-            startDialog.SetMessage(_sendingMsg);
-            startDialog.SetButton((int)DialogButtonType.Negative, _cancelMsg, (sender, args) =>
+            var progressDialog = new ProgressDialog(_context);
+            progressDialog.SetCancelable(false);
+            progressDialog.SetMessage(_sendingMsg);
+            progressDialog.SetButton((int)DialogButtonType.Negative, _cancelMsg, (sender, args) =>
                     {
                         CancelAllTasks();
                     });
-            startDialog.Show();
+            progressDialog.Show();
 
             try
             {
@@ -284,13 +284,13 @@ namespace MySites.Android.ViewModels
 
                 // The dialog is dismissed before any result toast appears. The finally block
                 // dismisses it again so that it also closes on cancellation.
-                startDialog.Dismiss();
+                progressDialog.Dismiss();
 
                 if (apiResponse.HttpStatusCode == 200)
                 {
-                    using (var serv = new Analytics(Context))
+                    using (var analytics = new Analytics(Context))
                     {
-                        serv.SendEvent("Личное сообщение", "Отправка ответа на личное сообщение");
+                        analytics.SendEvent("Личное сообщение", "Отправка ответа на личное сообщение");
                     }
                     // The property raises its change and refreshes the send command's CanExecute.
                     ReplyText = string.Empty;
@@ -307,9 +307,9 @@ namespace MySites.Android.ViewModels
                     var msg = apiResponse.ErrorResponse != null
                         ? string.Format(_errorSendingMsg, apiResponse.ErrorResponse.Message)
                         : string.Format(_errorSendingMsgTryAgain, apiResponse.HttpStatusCode);
-                    using (var serv = new Analytics(Context))
+                    using (var analytics = new Analytics(Context))
                     {
-                        serv.SendEvent("Личное сообщение", msg, _site.HostName);
+                        analytics.SendEvent("Личное сообщение", msg, _site.HostName);
                     }
                     _context.ShowToast(msg, ToastLength.Long);
                 }
@@ -319,7 +319,7 @@ namespace MySites.Android.ViewModels
             }
             finally
             {
-                startDialog.Dismiss();
+                progressDialog.Dismiss();
             }
         }
 

@@ -446,8 +446,8 @@ namespace MySites.Android.Views
 			private readonly Subject<UpdateImgArgs> _updateBitmapSubject = new Subject<UpdateImgArgs>();
 
 
-			public FeedItemsListViewAdapter(Context context, ObservableCollection<FeedItemModel> items, int feedItemsListItem, ListView listView, int screenWidth)
-			: base(context, items, feedItemsListItem, listView)
+			public FeedItemsListViewAdapter(Context context, ObservableCollection<FeedItemModel> items, int itemLayoutId, ListView listView, int screenWidth)
+			: base(context, items, itemLayoutId, listView)
 			{
 				var appSettings = new AppSettingsManager(context);
 				_lng = appSettings.ApplicationLanguage;
@@ -516,11 +516,11 @@ namespace MySites.Android.Views
 				viewHolder.ItemId = item.FeedItem.Id;
 			}
 
-			private void CleanupFeedViewHolder(ViewHolder feeditemViewHolder)
+			private void CleanupFeedViewHolder(ViewHolder viewHolder)
 			{
 				// Images are freed for the item the recycled holder showed before, found by its
 				// ItemId, before the holder is bound to a new position.
-				var spans = _items.Where(x => x.FeedItem.Id == feeditemViewHolder.ItemId).Select(x => x.ParsedBlocks).FirstOrDefault();
+				var spans = _items.Where(x => x.FeedItem.Id == viewHolder.ItemId).Select(x => x.ParsedBlocks).FirstOrDefault();
 				if (spans != null)
 				HtmlToSpansConverter.CleanupImages(spans);
 			}

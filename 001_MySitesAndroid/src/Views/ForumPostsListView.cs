@@ -344,10 +344,10 @@ namespace MySites.Android.Views
             /// <summary>
             /// Frees the images held by the post this holder showed before it was recycled.
             /// </summary>
-            private void CleanupFeedViewHolder(ViewHolder feeditemViewHolder)
+            private void CleanupFeedViewHolder(ViewHolder viewHolder)
             {
                 var block = _items
-                    .Where(x => x.Post.PostId == feeditemViewHolder.ItemId)
+                    .Where(x => x.Post.PostId == viewHolder.ItemId)
                     .Select(x => x.ParsedBlocks)
                     .FirstOrDefault();
 
